@@ -1138,7 +1138,7 @@ namespace ReportingSSRS
                 folder = string.Empty;
             }
 
-            return "/" + folder + "/" + name;
+            return (folder.Length == 0 ? "" : "/" + folder) + "/" + name;
         }
 
         [System.Runtime.InteropServices.ComVisible(false)]

@@ -1,0 +1,101 @@
+// Stands in for System.Management (WMI): a ManagementObject bound through an object path,
+// answered by the classes registered in WmiClasses.
+using System.Collections.Generic;
+
+namespace System.Management
+{
+    public class ManagementObject
+    {
+        private readonly string path;
+        private PropertyDataCollection properties;
+
+        /// <summary>path: [\\server\]namespace:Class.Key='value'[,Key2='value2']</summary>
+        public ManagementObject(string path)
+        {
+            this.path = path;
+        }
+
+        /// <summary>The instance is looked up on first use, as WMI binds lazily.</summary>
+        public PropertyDataCollection Properties
+        {
+            get
+            {
+                if (properties == null)
+                {
+                    properties = new PropertyDataCollection(Get());
+                }
+                return properties;
+            }
+        }
+
+        private IDictionary<string, object> Get()
+        {
+            string p = path;
+            if (p.StartsWith(@"\\"))
+            {
+                // The server part: WMI of this machine answers.
+                p = p.Substring(p.IndexOf('\\', 2) + 1);
+            }
+            int colon = p.IndexOf(':');
+            int dot = p.IndexOf('.', colon + 1);
+            if (colon < 0 || dot < 0)
+            {
+                throw new ManagementException("Invalid object path " + path);
+            }
+            var keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            foreach (string pair in p.Substring(dot + 1).Split(','))
+            {
+                int eq = pair.IndexOf('=');
+                keys[pair.Substring(0, eq).Trim()] = pair.Substring(eq + 1).Trim().Trim('\'', '"');
+            }
+            IDictionary<string, object> instance = WmiClasses.GetInstance(p.Substring(0, colon), p.Substring(colon + 1, dot - colon - 1), keys);
+            if (instance == null)
+            {
+                throw new ManagementException("Not found");
+            }
+            return instance;
+        }
+    }
+
+    public class PropertyDataCollection
+    {
+        private readonly IDictionary<string, object> values;
+
+        internal PropertyDataCollection(IDictionary<string, object> values)
+        {
+            this.values = values;
+        }
+
+        public PropertyData this[string propertyName]
+        {
+            get
+            {
+                object value;
+                if (!values.TryGetValue(propertyName, out value))
+                {
+                    throw new ManagementException("Not found");
+                }
+                return new PropertyData(propertyName, value);
+            }
+        }
+    }
+
+    public class PropertyData
+    {
+        internal PropertyData(string name, object value)
+        {
+            Name = name;
+            Value = value;
+        }
+
+        public string Name { get; private set; }
+        public object Value { get; private set; }
+    }
+
+    public class ManagementException : SystemException
+    {
+        internal ManagementException(string message) : base(message)
+        {
+        }
+    }
+}
