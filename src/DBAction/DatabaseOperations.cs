@@ -794,7 +794,7 @@ namespace DBAction
                         {
                             if ((bool)instance1.Properties["Enabled"].Value != enable)
                             {
-                                instance1.InvokeMethod("SetEnable", null);
+                                instance1.InvokeMethod(enable ? "SetEnable" : "SetDisable", null);
                                 log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} enabled for {1}", new object[] { (string)instance1.GetPropertyValue("ProtocolName"), (string)instance1.GetPropertyValue("InstanceName") });
                                 setProtocol = true;
                                 break;

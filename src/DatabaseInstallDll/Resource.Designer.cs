@@ -49,7 +49,7 @@ namespace DatabaseInstallDll {
         
         /// <summary>
         ///   Looks up a localized string similar to DELETE FROM [{0}].[dbo].[Schema_Migration] WHERE
-        ///	 [ID] = {0}.
+        ///	 [ID] = {1}.
         /// </summary>
         internal static string SQL_delete_migration_script {
             get {

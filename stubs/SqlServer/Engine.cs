@@ -1,6 +1,6 @@
 // Stands in for the SQL Server database engine: runs a command of Microsoft.Data.SqlClient on an
 // instance of the store. Server-level statements (CREATE / DROP / ALTER DATABASE, CREATE LOGIN,
-// sp_addlinkedserver, xp_fixeddrives, xp_subdirs, leading USE) are done here; every other batch
+// sp_addlinkedserver, sp_addlinkedsrvlogin, xp_fixeddrives, xp_subdirs, leading USE) are done here; every other batch
 // runs in the current database's SQLite file, with [db].[dbo]. and [dbo]. qualifiers dropped (a
 // database other than the current one is attached under its name).
 using System;
@@ -23,7 +23,7 @@ namespace SqlServerStandIn
         private static readonly Regex DropDb = new Regex(@"^\s*DROP\s+DATABASE\s+" + Name, Opts);
         private static readonly Regex AlterDb = new Regex(@"^\s*ALTER\s+DATABASE\s+" + Name + @"\s+(?<o>.*?)[\s;]*$", Opts);
         private static readonly Regex CreateLogin = new Regex(@"^\s*CREATE\s+LOGIN\s+" + Name + @"\s+(?:WITH\s+PASSWORD\s*=\s*N?'(?<p>(?:[^']|'')*)'|FROM\s+WINDOWS)", Opts);
-        private static readonly Regex Exec = new Regex(@"^\s*(?:EXEC(?:UTE)?\s+)?(?:(?:\[?master\]?\.)?\[?dbo\]?\.)?(?<p>xp_fixeddrives|xp_subdirs|sp_addlinkedserver)\b(?<a>.*)$", Opts);
+        private static readonly Regex Exec = new Regex(@"^\s*(?:EXEC(?:UTE)?\s+)?(?:(?:\[?master\]?\.)?\[?dbo\]?\.)?(?<p>xp_fixeddrives|xp_subdirs|sp_addlinkedserver|sp_addlinkedsrvlogin)\b(?<a>.*)$", Opts);
         private static readonly Regex Arg = new Regex(@"\G\s*(?:@(?<k>\w+)\s*=\s*)?(?:N?'(?<s>(?:[^']|'')*)'|(?<v>@\w+)|(?<w>[^,\s;]+))\s*[,;]?", Opts);
         private static readonly Regex FileName = new Regex(@"FILENAME\s*=\s*N?'(?<f>(?:[^']|'')*)'", Opts);
         // A string literal (kept), db.dbo. / db.. / dbo. before a name (dropped or made "db".).
@@ -139,8 +139,19 @@ namespace SqlServerStandIn
                     InstanceSettings current = InstanceSettings.Load(instance.Folder);
                     if (current.LinkedServers.Any(l => string.Equals(l.Name, server, StringComparison.OrdinalIgnoreCase)))
                         throw Error(15028, "The server '{0}' already exists.", server);
-                    current.LinkedServers.Add(new InstanceSettings.LinkedServer { Name = server, Product = arg(1, "srvproduct"), Provider = arg(2, "provider"), DataSource = arg(3, "datasrc") });
+                    current.LinkedServers.Add(new InstanceSettings.LinkedServer { Name = server, Product = arg(1, "srvproduct"), Provider = arg(2, "provider"), DataSource = arg(3, "datasrc"), Catalog = arg(6, "catalog") });
                     current.Save();
+                    return new List<DataTable>();
+                case "sp_addlinkedsrvlogin":
+                    string remote = arg(0, "rmtsrvname");
+                    InstanceSettings owner = InstanceSettings.Load(instance.Folder);
+                    InstanceSettings.LinkedServer linked = owner.LinkedServers.FirstOrDefault(l => string.Equals(l.Name, remote, StringComparison.OrdinalIgnoreCase));
+                    if (linked == null)
+                        throw Error(15015, "The server '{0}' does not exist. Use sp_helpserver to show available servers.", remote);
+                    bool useSelf = !string.Equals(arg(1, "useself"), "false", StringComparison.OrdinalIgnoreCase);
+                    linked.RemoteUser = useSelf ? null : arg(3, "rmtuser");
+                    linked.RemotePassword = useSelf ? null : arg(4, "rmtpassword");
+                    owner.Save();
                     return new List<DataTable>();
                 default:
                     throw Error(2812, "Could not find stored procedure '{0}'.", name);

@@ -13,7 +13,8 @@
 //     <Protocols><Protocol Name="Sm" Enabled="true" /><Protocol Name="Np" Enabled="false" />
 //                <Protocol Name="Tcp" Enabled="false" /><Protocol Name="Via" Enabled="false" /></Protocols>
 //     <Drives><Drive Letter="C" Path="/srv/sql/c" /></Drives> (what xp_fixeddrives shows; X:\ paths map there)
-//     <LinkedServers><LinkedServer Name="..." Product="..." Provider="..." DataSource="..." /></LinkedServers>
+//     <LinkedServers><LinkedServer Name="..." Product="..." Provider="..." DataSource="..." Catalog="..."
+//                    RemoteUser="..." RemotePassword="..." /></LinkedServers> (remote login: sp_addlinkedsrvlogin)
 //   </Instance>
 using System;
 using System.Collections.Generic;
@@ -49,7 +50,7 @@ namespace SqlServerStandIn
         public class Login { [XmlAttribute] public string Name; [XmlAttribute] public string Password; }
         public class Protocol { [XmlAttribute] public string Name; [XmlAttribute] public bool Enabled; }
         public class Drive { [XmlAttribute] public string Letter; [XmlAttribute] public string Path; }
-        public class LinkedServer { [XmlAttribute] public string Name, Product, Provider, DataSource; }
+        public class LinkedServer { [XmlAttribute] public string Name, Product, Provider, DataSource, Catalog, RemoteUser, RemotePassword; }
 
         private static readonly XmlSerializer serializer = new XmlSerializer(typeof(InstanceSettings));
 

@@ -8,6 +8,43 @@ namespace System.Management
     {
         private readonly string path;
         private PropertyDataCollection properties;
+        private readonly SqlServerStandIn.InstanceSettings instance;
+        private readonly SqlServerStandIn.InstanceSettings.Protocol protocol;
+
+        /// <summary>An instance of SQL Server's WMI provider (SqlServerWmi).</summary>
+        internal ManagementObject(SqlServerStandIn.InstanceSettings instance, SqlServerStandIn.InstanceSettings.Protocol protocol)
+        {
+            this.instance = instance;
+            this.protocol = protocol;
+        }
+
+        /// <summary>Reads the instance's properties now.</summary>
+        public void Get()
+        {
+            properties = new PropertyDataCollection(instance != null ? SqlServerWmi.Properties(instance, protocol) : Bind());
+        }
+
+        public object GetPropertyValue(string propertyName)
+        {
+            return Properties[propertyName].Value;
+        }
+
+        public ManagementBaseObject GetMethodParameters(string methodName)
+        {
+            return new ManagementBaseObject();
+        }
+
+        public object InvokeMethod(string methodName, object[] args)
+        {
+            SqlServerWmi.Invoke(instance, protocol, methodName, null);
+            return 0;
+        }
+
+        public ManagementBaseObject InvokeMethod(string methodName, ManagementBaseObject inParams, InvokeMethodOptions options)
+        {
+            SqlServerWmi.Invoke(instance, protocol, methodName, inParams);
+            return new ManagementBaseObject();
+        }
 
         /// <summary>path: [\\server\]namespace:Class.Key='value'[,Key2='value2']</summary>
         public ManagementObject(string path)
@@ -22,13 +59,13 @@ namespace System.Management
             {
                 if (properties == null)
                 {
-                    properties = new PropertyDataCollection(Get());
+                    Get();
                 }
                 return properties;
             }
         }
 
-        private IDictionary<string, object> Get()
+        private IDictionary<string, object> Bind()
         {
             string p = path;
             if (p.StartsWith(@"\\"))

@@ -1,0 +1,4 @@
+CREATE TABLE [{0}].[dbo].[Schema_Migration] (
+    [ID] INT NOT NULL PRIMARY KEY,
+    [AppliedOn] DATETIME NOT NULL DEFAULT CURRENT_TIMESTAMP
+)

@@ -1,0 +1,1 @@
+ALTER TABLE [{0}].[dbo].[Events] ADD [Severity] INT NULL

@@ -1,0 +1,1 @@
+INSERT INTO [{0}].[dbo].[Schema_Migration] ([ID]) VALUES (2)
