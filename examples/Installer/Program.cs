@@ -47,6 +47,8 @@ namespace Installer
                 Console.WriteLine("{0}: {1}", action, result);
                 if (result == MSIError.InstallFailure.ToString())
                 {
+                    if (action == "Execute")
+                        Console.WriteLine("Rollback: {0}", Run(session, "Rollback"));
                     rc = 1;
                     break;
                 }
@@ -89,8 +91,6 @@ namespace Installer
                     ? new DBAction.DBAction(deferred.Handle, true).Execute()
                     : new DBAction.DBAction(deferred.Handle, true).Rollback();
                 deferred.Close();
-                if (name == "Execute" && result != MSIError.Success)
-                    Console.WriteLine("Rollback: {0}", Run(session, "Rollback"));
                 return result.ToString();
             }
             object[] arguments = parts.Length > 1 ? parts[1].Split(',') : new object[0];
