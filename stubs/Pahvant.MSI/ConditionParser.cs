@@ -1,5 +1,5 @@
 // Stand-in for Windows Installer's condition evaluator (MsiEvaluateCondition): property names,
-// "string" literals, integers, = <> < > <= >=, NOT, AND, OR, XOR, EQV, IMP and parentheses.
+// "string" literals, integers, = <> < > <= >=, NOT, AND, OR and parentheses.
 using System;
 using System.Globalization;
 
@@ -30,7 +30,7 @@ namespace Pahvant.MSI
             if (text.Trim().Length == 0) return Condition.None;
             try
             {
-                bool result = Imp();
+                bool result = Or();
                 SkipSpace();
                 if (pos < text.Length) throw new SyntaxError();
                 return result ? Condition.True : Condition.False;
@@ -38,10 +38,7 @@ namespace Pahvant.MSI
             catch (SyntaxError) { return Condition.Error; }
         }
 
-        // Precedence, loosest first: IMP, EQV, XOR, OR, AND, NOT.
-        private bool Imp() { bool a = Eqv(); while (Keyword("IMP")) { bool b = Eqv(); a = !a || b; } return a; }
-        private bool Eqv() { bool a = Xor(); while (Keyword("EQV")) a = a == Xor(); return a; }
-        private bool Xor() { bool a = Or(); while (Keyword("XOR")) a = a != Or(); return a; }
+        // Precedence, loosest first: OR, AND, NOT.
         private bool Or() { bool a = And(); while (Keyword("OR")) { bool b = And(); a = a || b; } return a; }
         private bool And() { bool a = Not(); while (Keyword("AND")) { bool b = Not(); a = a && b; } return a; }
 
@@ -52,7 +49,7 @@ namespace Pahvant.MSI
             if (pos < text.Length && text[pos] == '(')
             {
                 pos++;
-                bool inner = Imp();
+                bool inner = Or();
                 SkipSpace();
                 if (pos >= text.Length || text[pos] != ')') throw new SyntaxError();
                 pos++;
@@ -147,7 +144,7 @@ namespace Pahvant.MSI
 
         private static bool IsKeyword(string name)
         {
-            return Array.IndexOf(new[] { "NOT", "AND", "OR", "XOR", "EQV", "IMP" }, name.ToUpperInvariant()) >= 0;
+            return Array.IndexOf(new[] { "NOT", "AND", "OR" }, name.ToUpperInvariant()) >= 0;
         }
 
         private bool Keyword(string keyword)
