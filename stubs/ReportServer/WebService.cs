@@ -3,8 +3,6 @@
 // platform installation (InstallationPath\DBUsers, as stubs/Platform writes it).
 using System;
 using System.IO;
-using System.Security.Cryptography;
-using System.Text;
 using System.Web.Script.Serialization;
 using Zentavio.SecureInfo;
 
@@ -32,22 +30,10 @@ namespace ReportServer
                     // The file holds "login|*|password"; the answer gives "password|*|login".
                     string[] user = ZentavioBase.Core.BISDBUserHelper.GetDBUserInfoFromFile(json.Deserialize<string>(body),
                         new string[] { Declares.ZENTAVIO_CRYPTO_DBUSER_PWHASH(), Declares.ZENTAVIO_CRYPTO_DBUSER_VIKEY() });
-                    return json.Serialize(Encrypt(user[1] + "|*|" + user[0]));
+                    return json.Serialize(Platform.Program.Encrypt(user[1] + "|*|" + user[0]));
                 default:
                     status = 404;
                     return json.Serialize("No such method: " + method);
-            }
-        }
-
-        /// <summary>AES-256-CBC with the platform's DB-user keys, as Zentavio.Core.Crypto.Decrypt reads it.</summary>
-        public static string Encrypt(string plain)
-        {
-            byte[] key = new Rfc2898DeriveBytes(Declares.ZENTAVIO_CRYPTO_DBUSER_PWHASH(), Encoding.ASCII.GetBytes(Declares.ZENTAVIO_CRYPTO_SALTKEY())).GetBytes(32);
-            using (Aes aes = Aes.Create())
-            using (ICryptoTransform encryptor = aes.CreateEncryptor(key, Encoding.ASCII.GetBytes(Declares.ZENTAVIO_CRYPTO_DBUSER_VIKEY())))
-            {
-                byte[] bytes = Encoding.UTF8.GetBytes(plain);
-                return Convert.ToBase64String(encryptor.TransformFinalBlock(bytes, 0, bytes.Length));
             }
         }
     }

@@ -363,4 +363,23 @@ namespace DBAction.Tests
             Assert.Equal(new[] { "master" }, Sql(server, "SELECT name FROM sysdatabases"));
         }
     }
+
+    /// <summary>The DatabaseOperations calls that no action reaches (issue 7).</summary>
+    [Collection("DBAction")]
+    public class DatabaseOperationsTests : SessionTests
+    {
+        [Fact]
+        public void DisableNetworkProtocols_DisablesTheProtocolOnASupportedVersion()
+        {
+            string server = Add(@"*\OLD12", i =>
+            {
+                i.Version = "12.0.2000.8";
+                i.Protocols.Add(new InstanceSettings.Protocol { Name = "Tcp", Enabled = true });
+            });
+
+            new DatabaseOperations(Actions).disableNetworkProtocols(server, "MSSQL$OLD12", "Tcp");
+
+            Assert.False(InstanceSettings.Find(server).Protocols.Single().Enabled);
+        }
+    }
 }
