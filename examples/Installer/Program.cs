@@ -33,7 +33,7 @@ namespace Installer
             foreach (string arg in args.Skip(1))
             {
                 int eq = arg.IndexOf('=');
-                if (eq > 0 && arg.IndexOf(':') < 0)
+                if (eq > 0 && arg.IndexOf(':', 0, eq) < 0)
                     session.Property[arg.Substring(0, eq)] = arg.Substring(eq + 1);
                 else
                     actions.Add(arg);
