@@ -72,16 +72,9 @@ namespace CAFrameworkNS
                 session.Property[rollbackAction] = Serialize(rollbacks);
                 return MSIError.Success;
             }
-            catch (CAError e)
-            {
-                log(type + ".Validate: " + e.Message);
-                return MSIError.InstallFailure;
-            }
             catch (Exception e)
             {
-                log("Exception in " + type + ".Validate:");
-                log(e.ToString());
-                return MSIError.InstallFailure;
+                return Fail(type + ".Validate", e);
             }
         }
 
@@ -112,17 +105,25 @@ namespace CAFrameworkNS
                     ExecuteRecord(r, rollback);
                 return MSIError.Success;
             }
-            catch (CAError e)
+            catch (Exception e)
+            {
+                return Fail(step, e);
+            }
+        }
+
+        /// <summary>Logs why a step failed (a CAError by its message, anything else in full).</summary>
+        private MSIError Fail(string step, Exception e)
+        {
+            if (e is CAError)
             {
                 log(step + ": " + e.Message);
-                return MSIError.InstallFailure;
             }
-            catch (Exception e)
+            else
             {
                 log("Exception in " + step + ":");
                 log(e.ToString());
-                return MSIError.InstallFailure;
             }
+            return MSIError.InstallFailure;
         }
 
         private static string Serialize(SettingsRecord chain)
