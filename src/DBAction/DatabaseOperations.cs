@@ -770,7 +770,7 @@ namespace DBAction
 
             if (setProtocol)
             {
-                restartSQLServer(server, serviceName, username, password, instance);
+                restartSQLServer(server, serviceName, username, password, instanceName);
             }
             log("DatabaseOperations.checkAndSetNetworkProtocols End -> instanceName: {0}", new object[] { instanceName });
         }
@@ -1016,7 +1016,7 @@ namespace DBAction
             }
             if (setProtocol)
             {
-                restartSQLServer(server, serviceName, username, password, instance);
+                restartSQLServer(server, serviceName, username, password, instanceName);
             }
             log("DatabaseOperations.disableNetworkProtocols End -> instanceName: {0}", new object[] { instanceName });
         }
@@ -1034,7 +1034,7 @@ namespace DBAction
                     String SQLConnectionUserPWD = ";User ID = {0}; Password = {1}";
 
                     bool blnSQLIntegratedSecurity = false;
-                    if (strUserName == string.Empty)
+                    if (string.IsNullOrEmpty(strUserName))
                     {
                         blnSQLIntegratedSecurity = true;
                     }

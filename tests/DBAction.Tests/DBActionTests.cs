@@ -380,6 +380,7 @@ namespace DBAction.Tests
             new DatabaseOperations(Actions).disableNetworkProtocols(server, "MSSQL$OLD12", "Tcp");
 
             Assert.False(InstanceSettings.Find(server).Protocols.Single().Enabled);
+            Assert.DoesNotContain(session.LogLines, l => l.Contains("CheckDBStatus SQL Fatal error"));   // the check after the restart connects
         }
     }
 }
