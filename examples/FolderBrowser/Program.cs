@@ -15,7 +15,7 @@ namespace FolderBrowser
         {
             if (args.Length < 3)
             {
-                Console.Error.WriteLine("usage: FolderBrowser.exe INSTANCE USER PASSWORD [--pick C:\\Folder\\]   (USER \"\": Windows authentication)");
+                Console.Error.WriteLine("usage: FolderBrowser.exe INSTANCE USER PASSWORD [--pick C:\\Folder\\]");
                 return 2;
             }
             var browser = new SQLInstanceFolderBrowser();

@@ -90,7 +90,7 @@ namespace Microsoft.Data.SqlClient
                 throw Engine.Error(instance == null ? -1 : 2, "A network-related or instance-specific error occurred while establishing a connection to SQL Server. " +
                     "The server was not found or was not accessible. Verify that the instance name is correct and that SQL Server is configured to allow remote connections. " +
                     "(provider: SQL Network Interfaces, error: {0})", instance == null ? "26 - Error Locating Server/Instance Specified" : "40 - Could not open a connection to SQL Server");
-            if (!builder.IntegratedSecurity && builder.UserID.Length > 0)
+            if (!builder.IntegratedSecurity)
             {
                 var login = instance.Logins.FirstOrDefault(l => string.Equals(l.Name, builder.UserID, StringComparison.OrdinalIgnoreCase) && l.Password != null);
                 if (instance.LoginMode == Microsoft.SqlServer.Management.Smo.ServerLoginMode.Integrated || login == null || login.Password != builder.Password)

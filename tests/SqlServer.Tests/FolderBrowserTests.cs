@@ -125,7 +125,7 @@ namespace SqlServer.Tests
         [InlineData(@"FBHOST\NOSUCH", "sa", "secret", false)]
         [InlineData(@"FBHOST\STOPPED", "sa", "secret", false)]
         [InlineData(@"FBHOST\WINONLY", "sa", "secret", false)]
-        [InlineData(@"FBHOST\WINONLY", "", "", true)]
+        [InlineData(@"FBHOST\WINONLY", "", "", false)]
         public void SetSQLInstance_IsFalseWhenTheInstanceRefusesTheLogin(string instance, string user, string password, bool expected)
         {
             Assert.Equal(expected, new SQLInstanceFolderBrowser().SetSQLInstance(instance, user, password));
