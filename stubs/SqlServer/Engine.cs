@@ -1,6 +1,7 @@
 // Stands in for the SQL Server database engine: runs a command of Microsoft.Data.SqlClient on an
 // instance of the store. Server-level statements (CREATE / DROP / ALTER DATABASE, CREATE LOGIN,
-// sp_addlinkedserver, sp_addlinkedsrvlogin, xp_fixeddrives, xp_subdirs, leading USE) are done here; every other batch
+// sp_addlinkedserver, sp_addlinkedsrvlogin, xp_fixeddrives, xp_subdirs, leading USE, a leading IF NOT EXISTS on
+// sys.server_principals or sys.servers answered from the logins and linked servers) are done here; every other batch
 // runs in the current database's SQLite file, with [db].[dbo]. and [dbo]. qualifiers dropped (a
 // database other than the current one is attached under its name).
 using System;
@@ -25,6 +26,7 @@ namespace SqlServerStandIn
         private static readonly Regex CreateLogin = new Regex(@"^\s*CREATE\s+LOGIN\s+" + Name + @"\s+(?:WITH\s+PASSWORD\s*=\s*N?'(?<p>(?:[^']|'')*)'|FROM\s+WINDOWS)", Opts);
         private static readonly Regex Exec = new Regex(@"^\s*(?:EXEC(?:UTE)?\s+)?(?:(?:\[?master\]?\.)?\[?dbo\]?\.)?(?<p>xp_fixeddrives|xp_subdirs|sp_addlinkedserver|sp_addlinkedsrvlogin)\b(?<a>.*)$", Opts);
         private static readonly Regex Arg = new Regex(@"\G\s*(?:@(?<k>\w+)\s*=\s*)?(?:N?'(?<s>(?:[^']|'')*)'|(?<v>@\w+)|(?<w>[^,\s;]+))\s*[,;]?", Opts);
+        private static readonly Regex IfNotExists = new Regex(@"^\s*IF\s+NOT\s+EXISTS\s*\(\s*SELECT\s+\*\s+FROM\s+sys\.(?<v>server_principals|servers)\s+WHERE\s+name\s*=\s*N?'(?<n>(?:[^']|'')*)'\s*\)", Opts);
         private static readonly Regex FileName = new Regex(@"FILENAME\s*=\s*N?'(?<f>(?:[^']|'')*)'", Opts);
         // A string literal (kept), db.dbo. / db.. / dbo. before a name (dropped or made "db".).
         private static readonly Regex Qualifier = new Regex(@"'(?:[^']|'')*'|(?<![\w\]\.])(?:(?<db>\[(?:[^\]]|\]\])+\]|[A-Za-z_]\w*)\s*\.\s*(?:\[dbo\]|dbo)?|\[dbo\]|dbo)\s*\.(?=\s*[\[\w""])", Opts);
@@ -48,6 +50,13 @@ namespace SqlServerStandIn
             {
                 connection.Database = FindDatabase(instance, Unquote(m.Groups["n"].Value), 911, "Database '{0}' does not exist. Make sure that the name is entered correctly.")[0];
                 text = text.Substring(m.Length);
+            }
+            if ((m = IfNotExists.Match(text)).Success)
+            {
+                InstanceSettings settings = InstanceSettings.Load(instance.Folder);
+                IEnumerable<string> names = string.Equals(m.Groups["v"].Value, "servers", StringComparison.OrdinalIgnoreCase)
+                    ? settings.LinkedServers.Select(l => l.Name) : settings.Logins.Select(l => l.Name);
+                text = names.Contains(m.Groups["n"].Value.Replace("''", "'"), StringComparer.OrdinalIgnoreCase) ? "" : text.Substring(m.Length);
             }
             var tables = new List<DataTable>();
             if (text.Trim().Length == 0)

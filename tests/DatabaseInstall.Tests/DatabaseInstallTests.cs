@@ -164,23 +164,29 @@ namespace DatabaseInstall.Tests
             Assert.Equal(new[] { 1, 2 }, Migrations(server, "Logbook"));
         }
 
-        [Fact]
-        public void DeleteDatabase_DropsTheDatabaseAndItsFiles_AndFailsForAMissingOne()
+        [Theory]
+        [InlineData("Logbook")]
+        [InlineData("AuditTrail")]
+        public void DeleteDatabase_DropsTheDatabaseAndItsFiles_AndFailsForAMissingOne_ThenItIsCreatedAgain(string database)
         {
             string server = env.NewInstance();
             int errorId;
-            Assert.True(Create(server, "AuditTrail", "AuditTrail", -1, out errorId));
-            string dataFile = env.DataPath + "/" + server.Split('\\')[1] + "AuditTrail_Data.MDF";
+            Assert.True(Create(server, database, database, -1, out errorId));
+            string dataFile = env.DataPath + "/" + server.Split('\\')[1] + database + "_Data.MDF";
             Assert.True(File.Exists(dataFile));
 
-            using (var deletor = new DatabaseDeletor(server, "AuditTrail", null, null))
+            using (var deletor = new DatabaseDeletor(server, database, null, null))
                 Assert.True(deletor.deleteDatabase(out errorId));
-            Assert.Empty(Query(server, "master", "SELECT [name] FROM [dbo].[sysdatabases] WHERE [name] = 'AuditTrail'"));
+            Assert.DoesNotContain(database, Query(server, "master", "SELECT [name] FROM [dbo].[sysdatabases]"));
             Assert.False(File.Exists(dataFile));
 
-            using (var deletor = new DatabaseDeletor(server, "AuditTrail", null, null))
+            using (var deletor = new DatabaseDeletor(server, database, null, null))
                 Assert.False(deletor.deleteDatabase(out errorId));
             Assert.Equal(ZENTAVIODatabaseErrorDefinitions.ZENTAVIO_ERR_UNKNOWN, errorId);
+
+            // Logins and linked servers outlive the database: the guarded scripts create it again.
+            Assert.True(Create(server, database, database, -1, out errorId));
+            Assert.True(File.Exists(dataFile));
         }
 
         /// <summary>
