@@ -5,6 +5,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using CAFrameworkNS;
 using Pahvant.MSI;
 
@@ -43,8 +44,18 @@ namespace Installer
             int rc = 0;
             foreach (string action in actions)
             {
-                string result = Run(session, action);
-                Console.WriteLine("{0}: {1}", action, result);
+                string result, message = "";
+                try
+                {
+                    result = Run(session, action);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // The installer fails an action that throws (1603) and logs the exception's message.
+                    result = MSIError.InstallFailure.ToString();
+                    message = " (" + e.InnerException.Message + ")";
+                }
+                Console.WriteLine("{0}: {1}{2}", action, result, message);
                 if (result == MSIError.InstallFailure.ToString())
                 {
                     if (action == "Execute")
