@@ -456,7 +456,7 @@ namespace DBAction
                 else
                 {
                     DBPath = fb.SelectedFolder;
-                    DBPathFreeSizeKb = fb.SelectedFolderFreeSize * 1024L * 1024L;
+                    DBPathFreeSizeKb = fb.SelectedFolderFreeSize * 1024L;
                     ret = true;
                 }
                 log("DatabaseOperations.getPathsFromSQLServer -> instanceName: '{0}', DBPath = '{1}', DBPathFreeSizeKb = '{2}'", new object[] { instanceName, DBPath, DBPathFreeSizeKb });
@@ -1257,7 +1257,7 @@ namespace DBAction
                                 log("DatabaseOperations.setSecurityMode: 2nd connection set to SecurityMode {0} successfully", new object[] { securityMode.ToString() });
                                 srv2.Alter();
                                 log("DatabaseOperations.setSecurityMode 2nd connection SQL server service '{0}' will be restarted to take effect the changes", new object[] { servicename });
-                                restartSQLServer(servername, servicename, username, password, instance);
+                                restartSQLServer(servername, servicename, username, password, newinstance);
                                 log("DatabaseOperations.setSecurityMode 2nd connection SQL server service '{0}' was restarted successfully", new object[] { servicename });
                             }
                             catch (Exception innE)
