@@ -757,6 +757,7 @@ namespace DBAction
 					session.Property ["DB9000_LOCAL"] = "";
 					session.Property ["FILTERDB_LOCAL"] = "";
 					session.Property ["AUDITDB_LOCAL"] = "";
+					session.Property ["SHELLDB_LOCAL"] = "";
 					session.Property ["DB9000_REMOTESQLPATH"] = "";
 					session.Property ["FILTERDB_REMOTESQLPATH"] = "";
 					session.Property ["AUDITDB_REMOTESQLPATH"] = "";
@@ -896,7 +897,7 @@ namespace DBAction
 						// is an MSDE upgrade.
 						if(session.EvaluateCondition(prefix + "_MSDE_UPGRADE <> \"1\"") == Condition.True)
 						{
-							session.Property [prefix + "_ERROR"] += new SQLVersionTooLowError( dbVersion , currentMajorVersion.ToString() + "." + currentMinorVersion.ToString() + "." + currentBuildNumber.ToString() ).Message + "\r\n";
+							session.Property [prefix + "_ERROR"] += new SQLVersionTooLowError( dbVersion , oldMajorVersion.ToString() + "." + oldMinorVersion.ToString() + "." + oldBuildNumber.ToString() ).Message + "\r\n";
 						}
 					}
 

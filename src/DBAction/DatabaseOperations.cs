@@ -111,7 +111,7 @@ namespace DBAction
                                     string[] version = row["Version"].ToString().Split('.');
                                     if (version != null && version.Length > 0)
                                     {
-                                        int iVersion = int.Parse(version[0]);
+                                        int.TryParse(version[0], out int iVersion);
 
                                         if (row["Version"].ToString().StartsWith("9.") ||
                                             row["Version"].ToString().StartsWith("10.") ||
@@ -179,7 +179,7 @@ namespace DBAction
                                     string[] version = val.Split('.');
                                     if (version != null && version.Length > 0)
                                     {
-                                        int iVersion = int.Parse(version[0]);
+                                        int.TryParse(version[0], out int iVersion);
 
                                         if (val.StartsWith("9.") ||
                                             val.StartsWith("10.") ||
@@ -223,7 +223,7 @@ namespace DBAction
                                 string[] version = row["Version"].ToString().Split('.');
                                 if (version != null && version.Length > 0)
                                 {
-                                    int iVersion = int.Parse(version[0]);
+                                    int.TryParse(version[0], out int iVersion);
 
                                     if (zentavioSupportedSQLVersion == true)
                                     {
@@ -282,11 +282,11 @@ namespace DBAction
                 log("DatabaseOperations.checkDatabase Exception while connecting '{0}'!", new object[] { instanceName });
                 log(ex.ToString(), new object[] { });
                 if (ex is ConnectionFailureException && ex.InnerException is SqlException)
-                    if (((SqlException)ex.InnerException).ErrorCode == -2146232060)
+                    if (((SqlException)ex.InnerException).ErrorCode == -2146232060 && ((SqlException)ex.InnerException).Number != 5120)
                     {
                         log("DatabaseOperations.checkDatabase: SQL Server {0} not found, ErrorCode = '{1}'", new object[] { instanceName, ((SqlException)ex.InnerException).ErrorCode });
                     }
-                    else if (((SqlException)ex.InnerException).ErrorCode == 5120)
+                    else if (((SqlException)ex.InnerException).Number == 5120)
                     {
                         log("DatabaseOperations.checkDatabase: Unable to open the physical file for database '{0}' in SQL Server '{1}', ErrorCode = '{2}'!", new object[] { dbName, instanceName, ((SqlException)ex.InnerException).ErrorCode });
                         throw new DatabaseUnableToOpenPhysicalFileError(instanceName, dbName);
@@ -885,7 +885,7 @@ namespace DBAction
             }
             else
             {
-                server = Environment.MachineName.ToUpper();
+                server = instanceName.ToUpper() == compareDotToLocal.ToUpper() ? Environment.MachineName.ToUpper() : instanceName.ToUpper();
                 log("DatabaseOperations.disableNetworkProtocols -> new server: '{0}' because of unnamed instance", new object[] { server });
                 instance = "MSSQLSERVER";
                 log("DatabaseOperations.disableNetworkProtocols -> new instance: '{0}' because of unnamed instance", new object[] { instance });
@@ -964,7 +964,7 @@ namespace DBAction
                     BindingFlags.InvokeMethod, null, sqlDmoServer, null);
                 log("DatabaseOperations.disableNetworkProtocols SQL 2000 End", new object[] { });
             }
-            else if (sqlVersion.StartsWith("9.") || sqlVersion.StartsWith("10.") || sqlVersion.StartsWith("11.") || sqlVersion.StartsWith("12."))
+            else if (sqlVersion.StartsWith("9.") || sqlVersion.StartsWith("10.") || sqlVersion.StartsWith("11.") || sqlVersion.StartsWith("12.") || int.Parse(sqlVersion.Split('.')[0]) >= 13)
             {
                 log("DatabaseOperations.disableNetworkProtocols SQL 2008 - 20XX Start", new object[] { });
                 string manScopeString = string.Empty;
@@ -985,8 +985,8 @@ namespace DBAction
                 }
                 else
                 {
-                    manScopeString = string.Format(@"\\{0}\root\Microsoft\SqlServer\ComputerManagement12", server);
-                    log("DatabaseOperations.disableNetworkProtocols SQL 2014 -> manScopeString = {0}", new object[] { manScopeString });
+                    manScopeString = string.Format(@"\\{0}\root\Microsoft\SqlServer\ComputerManagement{1}", server, sqlVersion.Split('.')[0]);
+                    log("DatabaseOperations.disableNetworkProtocols SQL 2014 or Greater -> manScopeString = {0}", new object[] { manScopeString });
                 }
 
                 try
@@ -1056,6 +1056,7 @@ namespace DBAction
             catch (Exception ex)
             {
                 log("DatabaseOperations.restartSQLServer Extension Error : " + ex.Message, new object[] { });
+                throw;
             }
         }
         private void CheckDBStatus(string SQLConnectionString, string sLog)
@@ -1227,6 +1228,7 @@ namespace DBAction
                 catch (Exception e)
                 {
                     log("DatabaseOperations.setSecurityMode EXCEPTION:  '{0}' ", new object[] { e.ToString() });
+                    throw;
                 }
                 log("DatabaseOperations.setSecurityMode SQL server service '{0}' will be restarted to take effect the changes", new object[] { servicename });
                 restartSQLServer(servername, servicename, username, password, instance);

@@ -116,11 +116,12 @@ namespace SqlServerStandIn
             return File.Exists(Path.Combine(folder, "instance.xml")) ? Load(folder) : null;
         }
 
+        /// <summary>Every instance of the store, in the order of their folders' paths.</summary>
         public static IEnumerable<InstanceSettings> All()
         {
             if (!Directory.Exists(StoreRoot))
                 return new InstanceSettings[0];
-            return Directory.GetDirectories(StoreRoot).SelectMany(Directory.GetDirectories)
+            return Directory.GetDirectories(StoreRoot).SelectMany(Directory.GetDirectories).OrderBy(f => f, StringComparer.Ordinal)
                 .Where(f => File.Exists(Path.Combine(f, "instance.xml"))).Select(Load).ToList();
         }
 

@@ -146,6 +146,7 @@ namespace DBAction.Tests
                 Add("*");
             Add(@"*\SQLEXPRESS");
             Add(@"*\SQL2000", i => i.Version = "8.0.2039");
+            Add(@"DBHOST\NOVERSION", i => i.Version = "");   // enumerated before REMOTE, left out without a version
             Add(@"DBHOST\REMOTE", i => i.Version = "14.0.1000.169");
             Assert.Equal(MSIError.Success, Actions.CountSQLInstances());
             Assert.Equal(count + "|" + hasDefault, P("DBInstanceCount", "DBDefaultInstance"));
@@ -267,10 +268,11 @@ namespace DBAction.Tests
             if (logbookExists)
                 Sql(server, "CREATE DATABASE [ZentavioLogbook]");
             Set("CurrentDB", "LOGDB", "LOGDB_SERVERNAME", server, "LOGDB_AUTH", server.StartsWith("DBHOST") ? "SQL" : "NT", "LOGDB_USER", "sa", "LOGDB_PASS", "secret",
-                "LOGDB_SET_SECURITYMODE", setSecurityMode.ToString(), "DATABASEDIR", dataDir);
+                "LOGDB_SET_SECURITYMODE", setSecurityMode.ToString(), "DATABASEDIR", dataDir, "AUDITDB_LOCAL", "1", "SHELLDB_LOCAL", "1");
             Assert.Equal(MSIError.Success, Actions.ValidateDB());
 
             Assert.Equal(results, P("LOGDB_VERSIONOK", "LOGDB_LOCAL", "LOGDB_SECURITYMODE", "LOGDB_LANGUAGE", "LOGDB_REMOTESQLPATH"));
+            Assert.Equal(P("AUDITDB_LOCAL"), P("SHELLDB_LOCAL"));   // a remote server clears both, as left by a local one
             Assert.StartsWith(error.Replace("*", Host), P("LOGDB_ERROR"));
             Assert.Equal(error == "", P("LOGDB_ERROR") == "");
             // With _SET_SECURITYMODE >= 0 the test connection runs in Mixed mode; the mode is restored after.
@@ -354,7 +356,9 @@ namespace DBAction.Tests
         {
             string server = Add(@"*\SQLEXPRESS", i => i.LoginMode = ServerLoginMode.Integrated);
             // The SQL Server's machine has no drive Q: the create fails after the switch to Mixed mode.
-            Assert.Equal(MSIError.InstallFailure, Install(server, "DATABASEDIR", @"Q:\Data\", "LOGDB_SET_SECURITYMODE", "2", "AUDITDB_SET_SECURITYMODE", "2"));
+            // Each record restarts its server's service: AUDITDB's is the one its own ValidateDB names.
+            Assert.Equal(MSIError.InstallFailure, Install(server, "DATABASEDIR", @"Q:\Data\", "LOGDB_SET_SECURITYMODE", "2", "AUDITDB_SET_SECURITYMODE", "2",
+                "AUDITDB_SERVICENAME", "MSSQL$SQLEXPRESS"));
             Assert.Contains("DBAction.Execute: The database ZentavioLogbook could not be created on " + server + " (error -3).", session.LogLines);
             Assert.Equal(ServerLoginMode.Mixed, InstanceSettings.Find(server).LoginMode);
 
@@ -368,19 +372,30 @@ namespace DBAction.Tests
     [Collection("DBAction")]
     public class DatabaseOperationsTests : SessionTests
     {
-        [Fact]
-        public void DisableNetworkProtocols_DisablesTheProtocolOnASupportedVersion()
+        [Theory]
+        [InlineData(@"*\OLD12", "12.0.2000.8", "MSSQL$OLD12")]
+        [InlineData(@"*\NEW15", "15.0.2000.5", "MSSQL$NEW15")]
+        [InlineData("DBHOST", "11.0.2100.60", "MSSQLSERVER")]   // a remote default instance: its host, not this one
+        public void DisableNetworkProtocols_DisablesTheProtocolOnASupportedVersion(string name, string version, string service)
         {
-            string server = Add(@"*\OLD12", i =>
+            string server = Add(name, i =>
             {
-                i.Version = "12.0.2000.8";
+                i.Version = version;
                 i.Protocols.Add(new InstanceSettings.Protocol { Name = "Tcp", Enabled = true });
             });
 
-            new DatabaseOperations(Actions).disableNetworkProtocols(server, "MSSQL$OLD12", "Tcp");
+            new DatabaseOperations(Actions).disableNetworkProtocols(server, service, "Tcp");
 
             Assert.False(InstanceSettings.Find(server).Protocols.Single().Enabled);
             Assert.DoesNotContain(session.LogLines, l => l.Contains("CheckDBStatus SQL Fatal error"));   // the check after the restart connects
+        }
+
+        /// <summary>A restart that fails is not reported as done.</summary>
+        [Fact]
+        public void RestartSQLServer_FailsForAServiceThatIsNotThere()
+        {
+            Add(@"*\SQLEXPRESS");
+            Assert.Throws<InvalidOperationException>(() => new DatabaseOperations(Actions).restartSQLServer(Host, "MSSQL$NOSUCH", null, null, Host + @"\NOSUCH"));
         }
     }
 }
