@@ -134,6 +134,7 @@ namespace SqlServer.Tests
         [Theory]
         [InlineData(@"localhost\SQLEXPRESS", null)]
         [InlineData("(LOCAL)", null)]
+        [InlineData(@".\SQLEXPRESS", null)]
         [InlineData(@"DBHOST\INST", "DBHOST")]
         public void GetSQLServerNetName_TakesTheHostFromTheName(string instance, string expected)
         {

@@ -16,10 +16,10 @@ namespace Zentavio.SQL
         public static string GetSQLServerNetName(string instanceName)
         {
             // Keeps the text before the first backslash, so "localhost\SQLEXPRESS" gives
-            // "localhost"; the local aliases are matched case-insensitively and become this
-            // machine's name.
+            // "localhost"; the local aliases ("localhost", "(local)", ".") are matched
+            // case-insensitively and become this machine's name.
             var serverName = instanceName.Split(new char[] {'\\'})[0];
-            if (string.Compare(serverName, "localhost", true) == 0 || string.Compare(serverName, "(local)", true) == 0)
+            if (string.Compare(serverName, "localhost", true) == 0 || string.Compare(serverName, "(local)", true) == 0 || serverName == ".")
             {
                 serverName = Environment.MachineName;
             }

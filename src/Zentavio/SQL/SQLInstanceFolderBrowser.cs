@@ -17,11 +17,14 @@ namespace Zentavio.SQL
     public class SQLInstanceFolderBrowser : Form
     {
         private SqlConnection m_SqlConnection;
+        /// <summary>The connection SetSQLInstance(instance, user, password) opened itself; closed on Dispose.</summary>
+        private SqlConnection m_OwnSqlConnection;
         /// <summary>
         /// Free space per drive root, keyed like "C:\", filled once on load from xp_fixeddrives.
         /// </summary>
         private readonly Dictionary<string, int> m_RootInfo;
         private static bool _isLogDisabled;
+        private static bool _isLogDisabledSet;
 
         private IContainer components;
 
@@ -66,9 +69,11 @@ namespace Zentavio.SQL
         {
             get
             {
-                // Re-read from the registry on every get, so a value assigned through the setter
-                // lasts only until the next read; a missing key or value, non-boolean text, or any
+                // A value assigned through the setter is kept; otherwise it is re-read from the
+                // registry on every get, and a missing key or value, non-boolean text, or any
                 // exception leaves logging enabled.
+                if (_isLogDisabledSet)
+                    return _isLogDisabled;
                 _isLogDisabled = false;
                 try
                 {
@@ -90,7 +95,7 @@ namespace Zentavio.SQL
                 }
                 return _isLogDisabled;
             }
-            set { _isLogDisabled = value; }
+            set { _isLogDisabled = value; _isLogDisabledSet = true; }
         }
 
         #endregion
@@ -139,7 +144,7 @@ namespace Zentavio.SQL
                 sqlString.DataSource = instance;
                 sqlString.UserID = user;
                 sqlString.Password = password;
-                m_SqlConnection = new SqlConnection(sqlString.ConnectionString);
+                m_SqlConnection = m_OwnSqlConnection = new SqlConnection(sqlString.ConnectionString);
                 m_SqlConnection.Open();
                 WriteLine("SetSQLInstance: connection is ok!");
                 infoDescr.Text = string.Format(infoDescr.Text, instance);
@@ -262,7 +267,7 @@ namespace Zentavio.SQL
 
         private static void WriteLine(string message)
         {
-            // Each call checks the registry again and reopens the log file to append, creating its
+            // Each call checks IsLogDisabled again (the registry, unless assigned) and reopens the log file to append, creating its
             // folder if needed.
             if (!IsLogDisabled)
             {
@@ -293,6 +298,10 @@ namespace Zentavio.SQL
             if (disposing && components != null)
             {
                 components.Dispose();
+            }
+            if (disposing && m_OwnSqlConnection != null)
+            {
+                m_OwnSqlConnection.Dispose();
             }
             base.Dispose(disposing);
         }
