@@ -170,7 +170,7 @@ namespace DatabaseInstallDll
 
 
 		/// <summary>
-		/// errorId is 0 on success and -1 when placeholders do not fit the parameters; otherwise it
+		/// errorId is 0 on success and -1 (false is returned) when placeholders do not fit the parameters; otherwise it
 		/// keeps getScript's value. When parameters are passed, literal braces in a script must be
 		/// written doubled ({{ }}); without parameters the script is used as stored.
 		/// </summary>
@@ -190,6 +190,7 @@ namespace DatabaseInstallDll
 				catch (FormatException fExc)
 				{
 					TraceHelper.Write(fExc);
+					result = false;
 					errorId = -1;
 				}
 			}
@@ -211,6 +212,7 @@ namespace DatabaseInstallDll
 			if (bisregkey != null) 
 			{
 				InstallationPath = bisregkey.GetValue("InstallationPath").ToString(); 
+				bisregkey.Close();
 			}
 
 			string action_dll_name = InstallationPath + @"\Platform\" + scriptId;

@@ -145,6 +145,28 @@ namespace DatabaseInstall.Tests
             Assert.True(reporting.IsReportExists("/ZENTAVIO Reports/AuditTrail List"));
         }
 
+        /// <summary>The formatting every create and upgrade script goes through.</summary>
+        private sealed class ScriptFormatter : DatabaseScriptHelper
+        {
+            public ScriptFormatter(string server) : base(server, "Logbook", null, null, "Latin1_General_CI_AS", "Logbook", -1) { }
+
+            public bool Format(string scriptId, string[] parameters, out string script, out int errorId)
+            {
+                return createScript(1, scriptId, parameters, out script, out errorId);
+            }
+        }
+
+        /// <summary>A script whose placeholders the parameters do not fill is refused, not handed on unformatted.</summary>
+        [Fact]
+        public void CreateScript_PlaceholdersTheParametersDoNotFill_Fails()
+        {
+            string script;
+            int errorId;
+            using (var formatter = new ScriptFormatter(env.NewInstance()))
+                Assert.False(formatter.Format("addLogins.sql", new[] { "Logbook" }, out script, out errorId));
+            Assert.Equal(-1, errorId);
+        }
+
         [Fact]
         public void UpgradeDatabase_RunsOnlyTheVersionsAboveTheRecordedOne()
         {
