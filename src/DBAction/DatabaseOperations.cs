@@ -902,6 +902,8 @@ namespace DBAction
 
             log("DatabaseOperations.disableNetworkProtocols sqlVersion: {0}", new object[] { sqlVersion });
 
+            int majorVersion = int.Parse(sqlVersion.Split('.')[0]);
+
             if (sqlVersion.StartsWith("8."))                        // SQL 2000
             {
                 log("DatabaseOperations.disableNetworkProtocols SQL 2000 Start", new object[] { });
@@ -964,7 +966,7 @@ namespace DBAction
                     BindingFlags.InvokeMethod, null, sqlDmoServer, null);
                 log("DatabaseOperations.disableNetworkProtocols SQL 2000 End", new object[] { });
             }
-            else if (sqlVersion.StartsWith("9.") || sqlVersion.StartsWith("10.") || sqlVersion.StartsWith("11.") || sqlVersion.StartsWith("12.") || int.Parse(sqlVersion.Split('.')[0]) >= 13)
+            else if (sqlVersion.StartsWith("9.") || sqlVersion.StartsWith("10.") || sqlVersion.StartsWith("11.") || sqlVersion.StartsWith("12.") || majorVersion >= 13)
             {
                 log("DatabaseOperations.disableNetworkProtocols SQL 2008 - 20XX Start", new object[] { });
                 string manScopeString = string.Empty;
@@ -985,7 +987,7 @@ namespace DBAction
                 }
                 else
                 {
-                    manScopeString = string.Format(@"\\{0}\root\Microsoft\SqlServer\ComputerManagement{1}", server, sqlVersion.Split('.')[0]);
+                    manScopeString = string.Format(@"\\{0}\root\Microsoft\SqlServer\ComputerManagement{1}", server, majorVersion.ToString());
                     log("DatabaseOperations.disableNetworkProtocols SQL 2014 or Greater -> manScopeString = {0}", new object[] { manScopeString });
                 }
 

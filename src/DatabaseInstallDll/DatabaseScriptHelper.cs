@@ -170,9 +170,10 @@ namespace DatabaseInstallDll
 
 
 		/// <summary>
-		/// errorId is 0 on success and -1 (false is returned) when placeholders do not fit the parameters; otherwise it
-		/// keeps getScript's value. When parameters are passed, literal braces in a script must be
-		/// written doubled ({{ }}); without parameters the script is used as stored.
+		/// errorId is 0 on success and -1 (false is returned) when placeholders do not fit the
+		/// parameters; otherwise it keeps getScript's value. When parameters are passed, literal
+		/// braces in a script must be written doubled ({{ }}); without parameters the script is
+		/// used as stored.
 		/// </summary>
 		protected bool createScript(int schemaVersion, string resId, string[] parameters, out string script, out int errorId)
 		{

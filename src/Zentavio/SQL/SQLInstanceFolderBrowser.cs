@@ -267,8 +267,8 @@ namespace Zentavio.SQL
 
         private static void WriteLine(string message)
         {
-            // Each call checks IsLogDisabled again (the registry, unless assigned) and reopens the log file to append, creating its
-            // folder if needed.
+            // Each call checks IsLogDisabled again (the registry, unless assigned) and reopens the
+            // log file to append, creating its folder if needed.
             if (!IsLogDisabled)
             {
                 var logFile = new FileInfo("c:\\Velvatec_logging\\SQLInstanceFolderBrowser\\SQLInstanceFolderBrowser.log");
