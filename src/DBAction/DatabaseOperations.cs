@@ -786,22 +786,22 @@ namespace DBAction
                 mc.Get();
                 using (System.Management.ManagementObjectCollection instances = mc.GetInstances())
                 {
-                    foreach (System.Management.ManagementObject instance1 in instances)
+                    foreach (System.Management.ManagementObject protocol in instances)
                     {
-                        instance1.Get();
-                        if (((string)instance1.GetPropertyValue("ProtocolName")).ToLower() == networkProtocols.ToLower()
-                           && (string)instance1.GetPropertyValue("InstanceName") == instance)
+                        protocol.Get();
+                        if (((string)protocol.GetPropertyValue("ProtocolName")).ToLower() == networkProtocols.ToLower()
+                           && (string)protocol.GetPropertyValue("InstanceName") == instance)
                         {
-                            if ((bool)instance1.Properties["Enabled"].Value != enable)
+                            if ((bool)protocol.Properties["Enabled"].Value != enable)
                             {
-                                instance1.InvokeMethod(enable ? "SetEnable" : "SetDisable", null);
-                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} enabled for {1}", new object[] { (string)instance1.GetPropertyValue("ProtocolName"), (string)instance1.GetPropertyValue("InstanceName") });
+                                protocol.InvokeMethod(enable ? "SetEnable" : "SetDisable", null);
+                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} enabled for {1}", new object[] { (string)protocol.GetPropertyValue("ProtocolName"), (string)protocol.GetPropertyValue("InstanceName") });
                                 setProtocol = true;
                                 break;
                             }
                             else
                             {
-                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} was already enabled for {1}", new object[] { (string)instance1.GetPropertyValue("ProtocolName"), (string)instance1.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} was already enabled for {1}", new object[] { (string)protocol.GetPropertyValue("ProtocolName"), (string)protocol.GetPropertyValue("InstanceName") });
                             }
                         }
                     }
@@ -822,28 +822,28 @@ namespace DBAction
                 mc.Get();
                 using (System.Management.ManagementObjectCollection instances = mc.GetInstances())
                 {
-                    foreach (System.Management.ManagementObject instance1 in instances)
+                    foreach (System.Management.ManagementObject flag in instances)
                     {
-                        instance1.Get();
-                        if (((string)instance1.GetPropertyValue("FlagName")).ToLower() == "forceencryption"
-                           && (string)instance1.GetPropertyValue("InstanceName") == instance)
+                        flag.Get();
+                        if (((string)flag.GetPropertyValue("FlagName")).ToLower() == "forceencryption"
+                           && (string)flag.GetPropertyValue("InstanceName") == instance)
                         {
-                            if ((bool)instance1.Properties["FlagValue"].Value != true)
+                            if ((bool)flag.Properties["FlagValue"].Value != true)
                             {
-                                ManagementBaseObject inParams = instance1.GetMethodParameters("SetValue");
+                                ManagementBaseObject inParams = flag.GetMethodParameters("SetValue");
                                 inParams["Value"] = true;
 
                                 InvokeMethodOptions invokeOptions = new InvokeMethodOptions(null, TimeSpan.MaxValue);
 
-                                instance1.InvokeMethod("SetValue", inParams, invokeOptions);
+                                flag.InvokeMethod("SetValue", inParams, invokeOptions);
 
-                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} enabled for {1}", new object[] { (string)instance1.GetPropertyValue("FlagName"), (string)instance1.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} enabled for {1}", new object[] { (string)flag.GetPropertyValue("FlagName"), (string)flag.GetPropertyValue("InstanceName") });
                                 setFlag = true;
                                 break;
                             }
                             else
                             {
-                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} was already enabled for {1}", new object[] { (string)instance1.GetPropertyValue("FlagName"), (string)instance1.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} was already enabled for {1}", new object[] { (string)flag.GetPropertyValue("FlagName"), (string)flag.GetPropertyValue("InstanceName") });
                             }
                         }
                     }
