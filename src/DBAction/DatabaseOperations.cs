@@ -795,13 +795,13 @@ namespace DBAction
                             if ((bool)protocol.Properties["Enabled"].Value != enable)
                             {
                                 protocol.InvokeMethod(enable ? "SetEnable" : "SetDisable", null);
-                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} enabled for {1}", new object[] { (string)protocol.GetPropertyValue("ProtocolName"), (string)protocol.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} enabled for {1}", new object[] { protocol.GetPropertyValue("ProtocolName"), protocol.GetPropertyValue("InstanceName") });
                                 setProtocol = true;
                                 break;
                             }
                             else
                             {
-                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} was already enabled for {1}", new object[] { (string)protocol.GetPropertyValue("ProtocolName"), (string)protocol.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setNetworkProtocols SQL 2008 - 20XX -> protocol {0} was already enabled for {1}", new object[] { protocol.GetPropertyValue("ProtocolName"), protocol.GetPropertyValue("InstanceName") });
                             }
                         }
                     }
@@ -837,13 +837,13 @@ namespace DBAction
 
                                 flag.InvokeMethod("SetValue", inParams, invokeOptions);
 
-                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} enabled for {1}", new object[] { (string)flag.GetPropertyValue("FlagName"), (string)flag.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} enabled for {1}", new object[] { flag.GetPropertyValue("FlagName"), flag.GetPropertyValue("InstanceName") });
                                 setFlag = true;
                                 break;
                             }
                             else
                             {
-                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} was already enabled for {1}", new object[] { (string)flag.GetPropertyValue("FlagName"), (string)flag.GetPropertyValue("InstanceName") });
+                                log("DatabaseOperations.setForceEncryptionFlag SQL 2008 - 20XX -> flagName {0} was already enabled for {1}", new object[] { flag.GetPropertyValue("FlagName"), flag.GetPropertyValue("InstanceName") });
                             }
                         }
                     }
