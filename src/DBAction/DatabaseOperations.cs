@@ -593,16 +593,16 @@ namespace DBAction
 
             if (instanceName.Contains("\\"))                    // check if there is a server\instance or only an server
             {
-                String server1 = instanceName.Substring(0, instanceName.IndexOf("\\"));
-                if (server1.ToUpper() == compareDotToLocal.ToUpper())
+                String serverPart = instanceName.Substring(0, instanceName.IndexOf("\\"));
+                if (serverPart.ToUpper() == compareDotToLocal.ToUpper())
                 {
                     server = Environment.MachineName.ToUpper();
-                    instanceName = Environment.MachineName.ToUpper() + "\\" + instanceName.Substring(server1.Length + 1);
+                    instanceName = Environment.MachineName.ToUpper() + "\\" + instanceName.Substring(serverPart.Length + 1);
                     log("DatabaseOperations.checkAndSetNetworkProtocols -> new instanceName: {0}", new object[] { instanceName });
                 }
                 else
                 {
-                    server = server1.ToUpper();
+                    server = serverPart.ToUpper();
                     log("DatabaseOperations.checkAndSetNetworkProtocols -> new server: {0}", new object[] { server });
                 }
                 instance = instanceName.Split('\\')[1];
@@ -870,16 +870,16 @@ namespace DBAction
 
             if (instanceName.Contains("\\"))                    // check if there is a server\instance or only an server
             {
-                String server1 = instanceName.Substring(0, instanceName.IndexOf("\\"));
-                if (server1.ToUpper() == compareDotToLocal.ToUpper())
+                String serverPart = instanceName.Substring(0, instanceName.IndexOf("\\"));
+                if (serverPart.ToUpper() == compareDotToLocal.ToUpper())
                 {
                     server = Environment.MachineName.ToUpper();
-                    instanceName = Environment.MachineName.ToUpper() + "\\" + instanceName.Substring(server1.Length + 1);
+                    instanceName = Environment.MachineName.ToUpper() + "\\" + instanceName.Substring(serverPart.Length + 1);
                     log("DatabaseOperations.disableNetworkProtocols -> new instanceName: {0}", new object[] { instanceName });
                 }
                 else
                 {
-                    server = server1.ToUpper();
+                    server = serverPart.ToUpper();
                 }
                 instance = instanceName.Split('\\')[1];
             }
