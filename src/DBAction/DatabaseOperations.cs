@@ -348,14 +348,14 @@ namespace DBAction
 
             log("DatabaseOperations.isSQLServerLocal -> instanceName: {0}", new object[] { instanceName });
 
-            string compareDotToLocal = Environment.MachineName.ToUpper();
+            string localMachineName = Environment.MachineName.ToUpper();
             string server = "";
             bool zentaVioLocal = false;
 
             if (instanceName.Contains("\\"))
             {
                 server = instanceName.Substring(0, instanceName.IndexOf("\\"));
-                if (server.ToUpper() == compareDotToLocal.ToUpper())          // check MachineName
+                if (server.ToUpper() == localMachineName.ToUpper())           // check MachineName
                     zentaVioLocal = true;
                 else if (server.ToUpper() == "(LOCAL)")                  // check (local), not used
                     zentaVioLocal = true;
@@ -366,7 +366,7 @@ namespace DBAction
             {
                 if (instanceName.ToUpper() == "(LOCAL)")                     // old or (local) string / not used
                     zentaVioLocal = true;
-                else if (instanceName.ToUpper() == compareDotToLocal)        // only server, MachineName
+                else if (instanceName.ToUpper() == localMachineName)         // only server, MachineName
                     zentaVioLocal = true;
                 else
                     zentaVioLocal = false;
