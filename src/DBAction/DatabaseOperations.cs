@@ -1335,11 +1335,11 @@ namespace DBAction
             log("DatabaseOperations.upgradeDB: Upgrading database {0} ({1}) on {2}, using Collation {3}", new object[] { dbName, dbType, instanceName, collation });
             int timeout = -1;
 
-            using (DatabaseInstallDll.DatabaseUpgrader dc = new DatabaseInstallDll.DatabaseUpgrader(instanceName, dbName, user, password, collation, dbType, timeout))
+            using (DatabaseInstallDll.DatabaseUpgrader du = new DatabaseInstallDll.DatabaseUpgrader(instanceName, dbName, user, password, collation, dbType, timeout))
             {
                 int errorCode = 0;
                 log("DatabaseOperations.upgradeDB: Before upgradeDatabase", new object[] { });
-                if (!dc.upgradeDatabase(out errorCode))
+                if (!du.upgradeDatabase(out errorCode))
                 {
                     log("DatabaseOperations.upgradeDB: Exception upgradeDatabase", new object[] { });
                     throw new SQLUpgradeError(dbName, instanceName, errorCode.ToString());
