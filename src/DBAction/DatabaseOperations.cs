@@ -1368,18 +1368,18 @@ namespace DBAction
             {
                 log("DatabaseOperations.checkNewDatabase: Checking DB {0} file collisions on local machine...", new object[] { dbName });
 
-                FileInfo targetFileInfo = new FileInfo(Path.Combine(path, file + "_Data.MDF"));
-                log("   DatabaseOperations.checkNewDatabase: checking on local machine {0}", new object[] { targetFileInfo.FullName });
-                if (targetFileInfo.Exists)
+                FileInfo dataFileInfo = new FileInfo(Path.Combine(path, file + "_Data.MDF"));
+                log("   DatabaseOperations.checkNewDatabase: checking on local machine {0}", new object[] { dataFileInfo.FullName });
+                if (dataFileInfo.Exists)
                 {
-                    throw new DatabaseNewFileExistsError(dbName, targetFileInfo.FullName);
+                    throw new DatabaseNewFileExistsError(dbName, dataFileInfo.FullName);
                 }
 
-                FileInfo targetFileInfo2 = new FileInfo(Path.Combine(path, file + "_Log.LDF"));
-                log("   DatabaseOperations.checkNewDatabase: checking on local machine {0}", new object[] { targetFileInfo2.FullName });
-                if (targetFileInfo2.Exists)
+                FileInfo logFileInfo = new FileInfo(Path.Combine(path, file + "_Log.LDF"));
+                log("   DatabaseOperations.checkNewDatabase: checking on local machine {0}", new object[] { logFileInfo.FullName });
+                if (logFileInfo.Exists)
                 {
-                    throw new DatabaseNewFileExistsError(dbName, targetFileInfo2.FullName);
+                    throw new DatabaseNewFileExistsError(dbName, logFileInfo.FullName);
                 }
             }
             else
