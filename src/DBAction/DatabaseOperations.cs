@@ -85,7 +85,7 @@ namespace DBAction
 
         public ArrayList findSQLInstances(bool onlyActive, bool onlyLocal, bool zentavioSupportedSQLVersion)
         {
-            ArrayList al = new ArrayList();
+            ArrayList foundInstances = new ArrayList();
 
             log("DatabaseOperations.findSQLInstances: onlyActive {0}, onlyLocal {1}, zentavioSupportedSQLVersion {2}, Start", new object[] { onlyActive, onlyLocal, zentavioSupportedSQLVersion });
 
@@ -119,14 +119,14 @@ namespace DBAction
                                             row["Version"].ToString().StartsWith("12.") ||
                                             iVersion >= 13) // 2016
                                         {
-                                            al.Add(row["Name"]);
+                                            foundInstances.Add(row["Name"]);
                                             log("DatabaseOperations.findSQLInstances: Found remote instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { row["Name"], row["Version"].ToString() });
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    al.Add(row["Name"]);
+                                    foundInstances.Add(row["Name"]);
                                 }
                             }
                         }
@@ -147,11 +147,11 @@ namespace DBAction
                 using (RegistryKey reg = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server"))
                 {
                     if (reg == null)
-                        return al;
+                        return foundInstances;
 
                     string[] instances = (string[])reg.GetValue("InstalledInstances");
                     if (instances == null)
-                        return al;
+                        return foundInstances;
 
                     foreach (string element in instances)
                     {
@@ -187,7 +187,7 @@ namespace DBAction
                                             val.StartsWith("12.") ||
                                             iVersion >= 13) // 2016
                                         {
-                                            al.Add(server);
+                                            foundInstances.Add(server);
                                             log("DatabaseOperations.findSQLInstances: Search via registry, 32 Bit: Found local instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { server, val.ToString() });
                                         }
                                     }
@@ -196,7 +196,7 @@ namespace DBAction
                         }
                         else
                         {
-                            al.Add(server);
+                            foundInstances.Add(server);
                         }
                     }
                 }
@@ -233,13 +233,13 @@ namespace DBAction
                                             row["Version"].ToString().StartsWith("12.") ||
                                             iVersion >= 13) // 2016
                                         {
-                                            al.Add(row["Name"]);
+                                            foundInstances.Add(row["Name"]);
                                             log("DatabaseOperations.findSQLInstances: Search via SMO: Found local instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { row["Name"], row["Version"].ToString() });
                                         }
                                     }
                                     else
                                     {
-                                        al.Add(row["Name"]);
+                                        foundInstances.Add(row["Name"]);
                                     }
                                 }
                             }
@@ -251,7 +251,7 @@ namespace DBAction
                     log("DatabaseOperations.findSQLInstances: Could not enumerate available local SQL Servers via SMO: {0}", new object[] { ex.ToString() });
                 }
             }
-            return al;
+            return foundInstances;
         }
 
         public bool checkDatabase(string instanceName, string dbName)
