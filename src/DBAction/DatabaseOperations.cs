@@ -175,20 +175,20 @@ namespace DBAction
                             {
                                 if (subkey != null)
                                 {
-                                    string val = subkey.GetValue("CurrentVersion").ToString();
-                                    string[] version = val.Split('.');
+                                    string currentVersion = subkey.GetValue("CurrentVersion").ToString();
+                                    string[] version = currentVersion.Split('.');
                                     if (version != null && version.Length > 0)
                                     {
                                         int.TryParse(version[0], out int iVersion);
 
-                                        if (val.StartsWith("9.") ||
-                                            val.StartsWith("10.") ||
-                                            val.StartsWith("11.") ||
-                                            val.StartsWith("12.") ||
+                                        if (currentVersion.StartsWith("9.") ||
+                                            currentVersion.StartsWith("10.") ||
+                                            currentVersion.StartsWith("11.") ||
+                                            currentVersion.StartsWith("12.") ||
                                             iVersion >= 13) // 2016
                                         {
                                             foundInstances.Add(server);
-                                            log("DatabaseOperations.findSQLInstances: Search via registry, 32 Bit: Found local instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { server, val.ToString() });
+                                            log("DatabaseOperations.findSQLInstances: Search via registry, 32 Bit: Found local instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { server, currentVersion.ToString() });
                                         }
                                     }
                                 }
