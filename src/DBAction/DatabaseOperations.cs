@@ -188,7 +188,7 @@ namespace DBAction
                                             iVersion >= 13) // 2016
                                         {
                                             foundInstances.Add(server);
-                                            log("DatabaseOperations.findSQLInstances: Search via registry, 32 Bit: Found local instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { server, currentVersion.ToString() });
+                                            log("DatabaseOperations.findSQLInstances: Search via registry, 32 Bit: Found local instance (SQL Server 2008 - 20XX): {0} -> Version: {1}", new object[] { server, currentVersion });
                                         }
                                     }
                                 }
@@ -764,7 +764,7 @@ namespace DBAction
             }
             else
             {
-                string notSupported = "DatabaseOperations.checkAndSetNetworkProtocols NOT SUPPORTED SQL server version " + sqlVersion.ToString() + " detected for " + server + "\\" + instance;
+                string notSupported = "DatabaseOperations.checkAndSetNetworkProtocols NOT SUPPORTED SQL server version " + sqlVersion + " detected for " + server + "\\" + instance;
                 throw new NotSupportedException(notSupported);
             }
 
@@ -1013,7 +1013,7 @@ namespace DBAction
             }
             else
             {
-                string notSupported = "DatabaseOperations.disableNetworkProtocols NOT SUPPORTED SQL server version " + sqlVersion.ToString() + " detected for " + server + "\\" + instance;
+                string notSupported = "DatabaseOperations.disableNetworkProtocols NOT SUPPORTED SQL server version " + sqlVersion + " detected for " + server + "\\" + instance;
                 throw new NotSupportedException(notSupported);
             }
             if (setProtocol)
