@@ -67,30 +67,30 @@ namespace System.Management
 
         private IDictionary<string, object> Bind()
         {
-            string p = path;
-            if (p.StartsWith(@"\\"))
+            string localPath = path;
+            if (localPath.StartsWith(@"\\"))
             {
                 // The server part: WMI of this machine answers.
-                p = p.Substring(p.IndexOf('\\', 2) + 1);
+                localPath = localPath.Substring(localPath.IndexOf('\\', 2) + 1);
             }
-            int colon = p.IndexOf(':');
-            int dot = p.IndexOf('.', colon + 1);
+            int colon = localPath.IndexOf(':');
+            int dot = localPath.IndexOf('.', colon + 1);
             if (colon < 0 || dot < 0)
             {
                 throw new ManagementException("Invalid object path " + path);
             }
             var keys = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-            foreach (string pair in p.Substring(dot + 1).Split(','))
+            foreach (string pair in localPath.Substring(dot + 1).Split(','))
             {
                 int eq = pair.IndexOf('=');
                 keys[pair.Substring(0, eq).Trim()] = pair.Substring(eq + 1).Trim().Trim('\'', '"');
             }
-            IDictionary<string, object> instance = WmiClasses.GetInstance(p.Substring(0, colon), p.Substring(colon + 1, dot - colon - 1), keys);
-            if (instance == null)
+            IDictionary<string, object> values = WmiClasses.GetInstance(localPath.Substring(0, colon), localPath.Substring(colon + 1, dot - colon - 1), keys);
+            if (values == null)
             {
                 throw new ManagementException("Not found");
             }
-            return instance;
+            return values;
         }
     }
 
