@@ -89,13 +89,13 @@ namespace System.ServiceProcess
                 root = Path.Combine(Path.GetTempPath(), "zentavio-sql-instances");
             string machine = MachineName == "." || String.Equals(MachineName, "localhost", StringComparison.OrdinalIgnoreCase)
                 ? Environment.MachineName : MachineName;
-            string host = Path.Combine(root, machine.ToUpperInvariant());
-            if (machine.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || !Directory.Exists(host))
+            string hostFolder = Path.Combine(root, machine.ToUpperInvariant());
+            if (machine.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || !Directory.Exists(hostFolder))
                 throw new InvalidOperationException(String.Format("Cannot open Service Control Manager on computer '{0}'. This operation might require other privileges.", MachineName));
             string name = ServiceName ?? "";
             string instance = name.Equals("MSSQLSERVER", StringComparison.OrdinalIgnoreCase) ? "MSSQLSERVER"
                 : name.StartsWith("MSSQL$", StringComparison.OrdinalIgnoreCase) ? name.Substring(6) : null;
-            string file = instance == null ? null : Path.Combine(Path.Combine(host, instance.ToUpperInvariant()), "instance.xml");
+            string file = instance == null ? null : Path.Combine(Path.Combine(hostFolder, instance.ToUpperInvariant()), "instance.xml");
             if (file == null || instance.Length == 0 || !File.Exists(file))
                 throw new InvalidOperationException(String.Format("Service {0} was not found on computer '{1}'.", ServiceName, MachineName));
             return file;
