@@ -216,7 +216,7 @@ namespace ReportingSSRS.ReportService2005 {
     public delegate void GetModelItemPermissionsCompletedEventHandler(object sender, AsyncCompletedEventArgs e);
 
     public partial class ReportingService2005 {
-        // Backing fields of the events in ReportingService2005.2.cs.
+        // Backing fields of the events in ReportingService2005.EventAccessors.cs.
         private FireEventCompletedEventHandler cr;
         private ListTasksCompletedEventHandler cs;
         private ListRolesCompletedEventHandler ct;
