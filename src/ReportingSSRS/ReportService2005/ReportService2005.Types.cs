@@ -217,28 +217,28 @@ namespace ReportingSSRS.ReportService2005 {
 
     public partial class ReportingService2005 {
         // Backing fields of the events in ReportingService2005.EventAccessors.cs.
-        private FireEventCompletedEventHandler cr;
-        private ListTasksCompletedEventHandler cs;
-        private ListRolesCompletedEventHandler ct;
-        private CreateRoleCompletedEventHandler cu;
-        private DeleteRoleCompletedEventHandler cv;
-        private GetRolePropertiesCompletedEventHandler cw;
-        private SetRolePropertiesCompletedEventHandler cz;
-        private GetSystemPoliciesCompletedEventHandler da;
-        private SetSystemPoliciesCompletedEventHandler dc;
-        private GetPoliciesCompletedEventHandler dd;
-        private SetPoliciesCompletedEventHandler de;
-        private InheritParentSecurityCompletedEventHandler df;
-        private GetSystemPermissionsCompletedEventHandler dg;
-        private GetPermissionsCompletedEventHandler dh;
-        private LogonUserCompletedEventHandler di;
-        private LogoffCompletedEventHandler dj;
-        private CreateModelCompletedEventHandler dk;
-        private GetModelDefinitionCompletedEventHandler dl;
-        private SetModelDefinitionCompletedEventHandler dm;
-        private ListModelPerspectivesCompletedEventHandler dn;
-        private GetUserModelCompletedEventHandler dp;
-        private ListModelItemChildrenCompletedEventHandler dq;
-        private GetModelItemPermissionsCompletedEventHandler dr;
+        private FireEventCompletedEventHandler fireEventCompleted;
+        private ListTasksCompletedEventHandler listTasksCompleted;
+        private ListRolesCompletedEventHandler listRolesCompleted;
+        private CreateRoleCompletedEventHandler createRoleCompleted;
+        private DeleteRoleCompletedEventHandler deleteRoleCompleted;
+        private GetRolePropertiesCompletedEventHandler getRolePropertiesCompleted;
+        private SetRolePropertiesCompletedEventHandler setRolePropertiesCompleted;
+        private GetSystemPoliciesCompletedEventHandler getSystemPoliciesCompleted;
+        private SetSystemPoliciesCompletedEventHandler setSystemPoliciesCompleted;
+        private GetPoliciesCompletedEventHandler getPoliciesCompleted;
+        private SetPoliciesCompletedEventHandler setPoliciesCompleted;
+        private InheritParentSecurityCompletedEventHandler inheritParentSecurityCompleted;
+        private GetSystemPermissionsCompletedEventHandler getSystemPermissionsCompleted;
+        private GetPermissionsCompletedEventHandler getPermissionsCompleted;
+        private LogonUserCompletedEventHandler logonUserCompleted;
+        private LogoffCompletedEventHandler logoffCompleted;
+        private CreateModelCompletedEventHandler createModelCompleted;
+        private GetModelDefinitionCompletedEventHandler getModelDefinitionCompleted;
+        private SetModelDefinitionCompletedEventHandler setModelDefinitionCompleted;
+        private ListModelPerspectivesCompletedEventHandler listModelPerspectivesCompleted;
+        private GetUserModelCompletedEventHandler getUserModelCompleted;
+        private ListModelItemChildrenCompletedEventHandler listModelItemChildrenCompleted;
+        private GetModelItemPermissionsCompletedEventHandler getModelItemPermissionsCompleted;
     }
 }
