@@ -724,12 +724,12 @@ namespace ReportingSSRS
 
         private void AddPermission(string ItemName, string UserName, string RoleName)
         {
-            ReportingSSRS.ReportService2005.Policy newRole = new ReportingSSRS.ReportService2005.Policy();
-            newRole.GroupUserName = UserName;
+            ReportingSSRS.ReportService2005.Policy newPolicy = new ReportingSSRS.ReportService2005.Policy();
+            newPolicy.GroupUserName = UserName;
             ReportingSSRS.ReportService2005.Role role = new ReportingSSRS.ReportService2005.Role();
             role.Name = RoleName;
 
-            newRole.Roles = new ReportingSSRS.ReportService2005.Role[] { role };
+            newPolicy.Roles = new ReportingSSRS.ReportService2005.Role[] { role };
             ArrayList newPolicies = new ArrayList();
             bool bInherit;
             ReportingSSRS.ReportService2005.Policy[] policies = m_rs.GetPolicies(ItemName, out bInherit);
@@ -764,7 +764,7 @@ namespace ReportingSSRS
             }
             if (!bUserFound)
             {
-                newPolicies.Add(newRole);
+                newPolicies.Add(newPolicy);
             }
 
             ReportingSSRS.ReportService2005.Policy[] zentavioPolicies = (ReportingSSRS.ReportService2005.Policy[])(newPolicies.ToArray(typeof(ReportingSSRS.ReportService2005.Policy)));
