@@ -1167,14 +1167,14 @@ namespace ReportingSSRS
             string Pwd = string.Empty;
             string Endpoint = "/ZENTAVIOWebService/ZentavioCommon/GetDBUserInfo";
             Uri url = new Uri(ClientUrl);
-            var m_pathData = url.Scheme + "://" + url.Host + Endpoint;
+            var requestUrl = url.Scheme + "://" + url.Host + Endpoint;
 
             using (var client = new WebClient())
             {
                 var serializer = new System.Web.Script.Serialization.JavaScriptSerializer();
                 client.Encoding = System.Text.Encoding.UTF8;
                 client.Headers["Content-type"] = "application/json";
-                var result = client.UploadString(m_pathData, "POST", serializer.Serialize("MgtsSSRSViewer"));
+                var result = client.UploadString(requestUrl, "POST", serializer.Serialize("MgtsSSRSViewer"));
                 // The reply is a JSON string holding encrypted text. After decryption the fields
                 // are separated by "|*|", and the first field is the password.
                 string decriptedResponse = Zentavio.Core.Crypto.Decrypt(serializer.Deserialize<string>(result.ToString()),
@@ -1195,7 +1195,7 @@ namespace ReportingSSRS
             {
             string Endpoint = "/ZENTAVIOWebService/ZentavioCommon/IsSsrsDomainAccountEnabled";
             Uri url = new Uri(ClientUrl);
-            var m_path = url.Scheme + "://" + url.Host + Endpoint;
+            var requestUrl = url.Scheme + "://" + url.Host + Endpoint;
 
             using (var client = new WebClient())
             {
@@ -1203,7 +1203,7 @@ namespace ReportingSSRS
                 
                 // Unlike the registry lookup, a failure here is not swallowed; the exception
                 // reaches the caller and Connect fails.
-                var result = client.DownloadString(m_path);
+                var result = client.DownloadString(requestUrl);
                 isDomainAccount = serializer.Deserialize<bool>(result.ToString());
             }
                 
