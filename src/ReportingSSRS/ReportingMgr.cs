@@ -94,9 +94,7 @@ namespace ReportingSSRS
             // 5 * 60 * 1000 = 300000 milliseconds per web service call.
             m_rs.Timeout = 5 * 60 * 1000; // 5 minutes
 
-            string url = m_SSRSUrl + m_SSRS_WSDL;
-
-            m_rs.Url = url;
+            m_rs.Url = m_SSRSUrl + m_SSRS_WSDL;
         }
 
         [System.Runtime.InteropServices.ComVisible(false)]
@@ -121,9 +119,7 @@ namespace ReportingSSRS
 
             m_rs.Timeout = 5 * 60 * 1000; // 5 minutes
 
-            string url = m_SSRSUrl + m_SSRS_WSDL;
-
-            m_rs.Url = url;
+            m_rs.Url = m_SSRSUrl + m_SSRS_WSDL;
         }
 
         [System.Runtime.InteropServices.ComVisible(false)]
@@ -585,8 +581,6 @@ namespace ReportingSSRS
             ReportingSSRS.ReportService2005.DataSourceReference dataReference = new ReportingSSRS.ReportService2005.DataSourceReference();
             dataReference.Reference = DataSourcePath;
 
-            ReportingSSRS.ReportService2005.DataSource dataSource = new ReportingSSRS.ReportService2005.DataSource();
-
             ReportingSSRS.ReportService2005.DataSource[] dataSources = m_rs.GetItemDataSources(ReportPath);
             dataSources[0].Item = dataReference;
 
@@ -622,9 +616,8 @@ namespace ReportingSSRS
                 // call looks the same as a missing item.
                 return (type == m_rs.GetItemType(item));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var ss = ex.Message;
                 return false;
             }
         }
