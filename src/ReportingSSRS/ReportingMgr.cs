@@ -1170,7 +1170,7 @@ namespace ReportingSSRS
                 var result = client.UploadString(requestUrl, "POST", serializer.Serialize("MgtsSSRSViewer"));
                 // The reply is a JSON string holding encrypted text. After decryption the fields
                 // are separated by "|*|", and the first field is the password.
-                string decriptedResponse = Zentavio.Core.Crypto.Decrypt(serializer.Deserialize<string>(result.ToString()),
+                string decriptedResponse = Zentavio.Core.Crypto.Decrypt(serializer.Deserialize<string>(result),
                                                                                         Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_PWHASH(),
                                                                                 Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_SALTKEY(), Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_VIKEY());
 
@@ -1197,7 +1197,7 @@ namespace ReportingSSRS
                 // Unlike the registry lookup, a failure here is not swallowed; the exception
                 // reaches the caller and Connect fails.
                 var result = client.DownloadString(requestUrl);
-                isDomainAccount = serializer.Deserialize<bool>(result.ToString());
+                isDomainAccount = serializer.Deserialize<bool>(result);
             }
                 
             }
