@@ -170,8 +170,8 @@ namespace Zentavio.SQL
 
         private void SQLInstanceFolderBrowser_KeyPress(object sender, KeyPressEventArgs e)
         {
-            // 27 is Escape; KeyPreview lets the form see it before the focused control does.
-            if (e.KeyChar == (char) 27)
+            // KeyPreview lets the form see Escape before the focused control does.
+            if (e.KeyChar == (char) Keys.Escape)
             {
                 DialogResult = DialogResult.Cancel;
                 Close();
