@@ -111,7 +111,7 @@ namespace Zentavio.SQL
         [ComVisibleAttribute(false)]
         public bool SetSQLInstance(SqlConnection sqlConnection)
         {
-            WriteLine(string.Format("SetSQLInstance: with sqlConnection"));
+            WriteLine("SetSQLInstance: with sqlConnection");
             // Only SqlException is caught; any other failure reaches the caller.
             try
             {
