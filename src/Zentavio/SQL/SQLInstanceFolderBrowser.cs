@@ -140,11 +140,11 @@ namespace Zentavio.SQL
             WriteLine(string.Format("SetSQLInstance: instance={0}, user={1}, password={2}", instance, user, "***"));
             try
             {
-                var sqlString = new SqlConnectionStringBuilder();
-                sqlString.DataSource = instance;
-                sqlString.UserID = user;
-                sqlString.Password = password;
-                m_SqlConnection = m_OwnSqlConnection = new SqlConnection(sqlString.ConnectionString);
+                var builder = new SqlConnectionStringBuilder();
+                builder.DataSource = instance;
+                builder.UserID = user;
+                builder.Password = password;
+                m_SqlConnection = m_OwnSqlConnection = new SqlConnection(builder.ConnectionString);
                 m_SqlConnection.Open();
                 WriteLine("SetSQLInstance: connection is ok!");
                 infoDescr.Text = string.Format(infoDescr.Text, instance);
