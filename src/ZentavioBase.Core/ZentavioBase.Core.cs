@@ -52,9 +52,9 @@ namespace ZentavioBase.Core
 
         public static string GetDBUserFilePath(string user)
         {
-            using (RegistryKey rk = Registry.LocalMachine.OpenSubKey(ZentavioDeclares.ZentavioRegistryPlatformPath))
+            using (RegistryKey platformKey = Registry.LocalMachine.OpenSubKey(ZentavioDeclares.ZentavioRegistryPlatformPath))
             {
-                object installationPath = rk == null ? null : rk.GetValue(ZentavioDeclares.ZentavioRegistryInstallationPath);
+                object installationPath = platformKey == null ? null : platformKey.GetValue(ZentavioDeclares.ZentavioRegistryInstallationPath);
                 if (installationPath == null)
                 {
                     throw new Exception(string.Format("Registry value {0}\\{1} is not available!",
