@@ -132,7 +132,7 @@ namespace DBAction.Tests
         }
     }
 
-    /// <summary>The immediate custom actions the installer's dialogs run (issue 6).</summary>
+    /// <summary>The immediate custom actions the installer's dialogs run.</summary>
     [Collection("DBAction")]
     public class ImmediateActionTests : SessionTests
     {
@@ -290,7 +290,7 @@ namespace DBAction.Tests
         }
     }
 
-    /// <summary>The install's immediate step (Validate) and its deferred steps (issue 7).</summary>
+    /// <summary>The install's immediate step (Validate) and its deferred steps.</summary>
     [Collection("DBAction")]
     public class DeferredInstallTests : SessionTests
     {
@@ -368,7 +368,7 @@ namespace DBAction.Tests
         }
     }
 
-    /// <summary>The DatabaseOperations calls that no action reaches (issue 7).</summary>
+    /// <summary>The DatabaseOperations calls that no action reaches.</summary>
     [Collection("DBAction")]
     public class DatabaseOperationsTests : SessionTests
     {
