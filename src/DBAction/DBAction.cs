@@ -653,9 +653,9 @@ namespace DBAction
 				if (cPart.Length == 0)
 					continue;
 
-				string[] I = cPart.Split (new char[]{'='});
+				string[] keyValue = cPart.Split (new char[]{'='});
 
-				if (I.Length != 2) {
+				if (keyValue.Length != 2) {
 					log ("DBAction.parseConnString:  found unparseable connection string part (does not follow 'key=value'): " + cPart);
 					// throw away and keep parsing the rest
 					continue;
@@ -664,7 +664,7 @@ namespace DBAction
 				// Hashtable.Add throws when a key appears twice, and keys are compared
 				// case-sensitively. For example, "Server=x" does not satisfy the lookup of
 				// "SERVER" below.
-				res.Add (I [0], I [1]);
+				res.Add (keyValue [0], keyValue [1]);
 			}
 			return res;
 		}
@@ -1571,14 +1571,14 @@ namespace DBAction
 		/// </summary>
 		protected override bool FilterRecord(Record r)
 		{
-			Condition at = session.EvaluateCondition (r.GetString((int)DBField.AddCondition));
-			if (at == Condition.Error)
+			Condition addCondition = session.EvaluateCondition (r.GetString((int)DBField.AddCondition));
+			if (addCondition == Condition.Error)
 			{
 				throw new Exception("DBAction.FilterRecord: Error in Condition: " + r.GetString((int)DBField.AddCondition));
 			}
 			else
 			{
-				return at != Condition.False;
+				return addCondition != Condition.False;
 			}
 		}
 
