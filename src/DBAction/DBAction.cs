@@ -182,8 +182,7 @@ namespace DBAction
                 // when none is found now.
                 session.Property["DBDefaultInstance"] = "";
                 ArrayList sqlInstances = dbOps.findSQLInstances(true, false, true);
-                int instanceCount = sqlInstances.Count;
-                string sqlInstanceCount = instanceCount.ToString();
+                string sqlInstanceCount = sqlInstances.Count.ToString();
                 session.Property["DBInstanceCount"] = sqlInstanceCount;
                 log("DBAction.CountSQLInstances: found " + sqlInstanceCount + " instances." );
                 foreach (string s in sqlInstances)
@@ -860,8 +859,7 @@ namespace DBAction
 					}
 					sqlValidateCheckServer.ConnectionContext.Connect ();
 					log(String.Format("DBAction.ValidateDB: Chosen SQL Server with instancename '{0}' can be connected", sqlInstance));
-					string dbVersion = "";
-					dbVersion = sqlValidateCheckServer.Information.Version.ToString();
+					string dbVersion = sqlValidateCheckServer.Information.Version.ToString();
 					log(String.Format("DBAction.ValidateDB: Version string of SQL Server with instancename '{0}': {1}", sqlInstance, dbVersion));
 					serverMajorVersion = sqlValidateCheckServer.ConnectionContext.ServerVersion.Major;
 					serverMinorVersion = sqlValidateCheckServer.ConnectionContext.ServerVersion.Minor;
@@ -1628,7 +1626,7 @@ namespace DBAction
 					}
 					using (Record file = new Record (r.GetString ((int) DBField.File))) {
 						using (Record dbType = new Record (r.GetString ((int) DBField.DatabaseType))) {
-							DBActionRecord actR = new DBActionRecord( DBActionRecord.DBActionMode.create
+							return new DBActionRecord( DBActionRecord.DBActionMode.create
 																	, session.Property [prefix + "_SERVERNAME"]
 																	, session.Property [prefix + "_DBNAME"]
 																	, installFiles != null && installFiles.Length > 0 ? Path.GetDirectoryName(installFiles) : null
@@ -1645,7 +1643,6 @@ namespace DBAction
 																	, session.Property[prefix + "_SERVICENAME"]
 																	, isLocal
 																	, previous);
-							return actR;
 						}
 					}
 				}
@@ -1653,7 +1650,7 @@ namespace DBAction
 				{
 					log ("DBAction.CreateActionRecord: Preparing to upgrade database " + session.Property [prefix + "_DBNAME"] + " on " + session.Property [prefix + "_SERVERNAME"]);
 					using (Record dbType = new Record (r.GetString ((int) DBField.DatabaseType))) {
-						DBActionRecord actR = new DBActionRecord( DBActionRecord.DBActionMode.upgrade
+						return new DBActionRecord( DBActionRecord.DBActionMode.upgrade
 																, session.Property [prefix + "_SERVERNAME"]
 																, session.Property [prefix + "_DBNAME"]
 																, null
@@ -1670,7 +1667,6 @@ namespace DBAction
 																, session.Property[prefix + "_SERVICENAME"]
 																, isLocal
 																, previous);
-						return actR;
 					}
 				}
 			}
