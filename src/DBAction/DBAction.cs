@@ -202,7 +202,7 @@ namespace DBAction
                 if (ex is ExternalException)
                     log("DBAction.CountSQLInstances: ExternalException error code: " + ((ExternalException)ex).ErrorCode.ToString());
                 if (ex is TargetInvocationException)
-                    log("DBAction.CountSQLInstances: TargetInvocationException inner stacktrace: " + ((TargetInvocationException)ex).StackTrace);
+                    log("DBAction.CountSQLInstances: TargetInvocationException inner stacktrace: " + ex.StackTrace);
 
                 // The exception is logged in full. Failure is then reported to Windows Installer
                 // through the return code instead of by throwing.
@@ -288,7 +288,7 @@ namespace DBAction
                 if (ex is ExternalException)
                     log("DBAction.LookupInstances: ExternalException error code: " + ((ExternalException)ex).ErrorCode.ToString());
                 if (ex is TargetInvocationException)
-                    log("DBAction.LookupInstances: TargetInvocationException inner stacktrace: " + ((TargetInvocationException)ex).StackTrace);
+                    log("DBAction.LookupInstances: TargetInvocationException inner stacktrace: " + ex.StackTrace);
 
 				return MSIError.InstallFailure;
 			}
@@ -322,7 +322,7 @@ namespace DBAction
 				if (ex is ExternalException)
 					log ("DBAction.CheckSQLServerLocal: ExternalException error code: " + ((ExternalException)ex).ErrorCode.ToString ());
 				if (ex is TargetInvocationException)
-					log ("DBAction.CheckSQLServerLocal: TargetInvocationException inner stacktrace: " + ((TargetInvocationException)ex).StackTrace);
+					log ("DBAction.CheckSQLServerLocal: TargetInvocationException inner stacktrace: " + ex.StackTrace);
 
 				return MSIError.InstallFailure;
 			}
@@ -418,7 +418,7 @@ namespace DBAction
                 if (ex is ExternalException)
                     log("DBAction.CheckDatabases: ExternalException error code: " + ((ExternalException)ex).ErrorCode.ToString());
                 if (ex is TargetInvocationException)
-                    log("DBAction.CheckDatabases: TargetInvocationException inner stacktrace: " + ((TargetInvocationException)ex).StackTrace);
+                    log("DBAction.CheckDatabases: TargetInvocationException inner stacktrace: " + ex.StackTrace);
 
 				return MSIError.InstallFailure;
 			}
@@ -721,7 +721,7 @@ namespace DBAction
                 if (ex is ExternalException)
                     log("DBAction.ParseConnectString: ExternalException error code: " + ((ExternalException)ex).ErrorCode.ToString());
                 if (ex is TargetInvocationException)
-                    log("DBAction.ParseConnectString: TargetInvocationException inner stacktrace: " + ((TargetInvocationException)ex).StackTrace);
+                    log("DBAction.ParseConnectString: TargetInvocationException inner stacktrace: " + ex.StackTrace);
 
                 return MSIError.InstallFailure;
             }
@@ -1340,7 +1340,7 @@ namespace DBAction
                 if (ex is ExternalException)
                     log("DBAction.ValidateDB: ExternalException error code: " + ((ExternalException)ex).ErrorCode.ToString());
                 if (ex is TargetInvocationException)
-                    log("DBAction.ValidateDB: TargetInvocationException inner stacktrace: " + ((TargetInvocationException)ex).StackTrace);
+                    log("DBAction.ValidateDB: TargetInvocationException inner stacktrace: " + ex.StackTrace);
 
                 return MSIError.InstallFailure;
             }
@@ -1730,15 +1730,15 @@ namespace DBAction
 			log ("DBAction.ExecuteRecord: Start");
 			string sqlAuth = settingsRecord.sqlAuth;
 			// A negative value means the mode is not managed, and Unknown cannot be applied. The
-			// int value is converted back into the enum through its numeric string.
+			// int value is cast back to the enum.
 			if (settingsRecord.securityMode >= 0 && settingsRecord.securityMode != (int)Microsoft.SqlServer.Management.Smo.ServerLoginMode.Unknown)
 			{
 				if (sqlAuth == "NT"){
 					log (String.Format("DBAction.ExecuteRecord instanceName: '{0}', Login with Windows Authentication", settingsRecord.instanceName));
-					dbOps.setSecurityMode (settingsRecord.instanceName, (Microsoft.SqlServer.Management.Smo.ServerLoginMode)Enum.Parse(typeof(Microsoft.SqlServer.Management.Smo.ServerLoginMode), settingsRecord.securityMode.ToString()), settingsRecord.serviceName);
+					dbOps.setSecurityMode (settingsRecord.instanceName, (Microsoft.SqlServer.Management.Smo.ServerLoginMode)settingsRecord.securityMode, settingsRecord.serviceName);
 				} else {
 					log (String.Format("DBAction.ExecuteRecord instanceName: '{0}', Login with username: '{1}', password: '{2}'", settingsRecord.instanceName, settingsRecord.user, "*****"));
-					dbOps.setSecurityMode (settingsRecord.instanceName, (Microsoft.SqlServer.Management.Smo.ServerLoginMode)Enum.Parse(typeof(Microsoft.SqlServer.Management.Smo.ServerLoginMode), settingsRecord.securityMode.ToString()), settingsRecord.serviceName, settingsRecord.sqlAuth, settingsRecord.user, settingsRecord.password);
+					dbOps.setSecurityMode (settingsRecord.instanceName, (Microsoft.SqlServer.Management.Smo.ServerLoginMode)settingsRecord.securityMode, settingsRecord.serviceName, settingsRecord.sqlAuth, settingsRecord.user, settingsRecord.password);
 				}
 			}
 
