@@ -255,9 +255,9 @@ namespace DBAction
 
 					//-----------------------------------------------------------------------------------------------------
                     // Populate ComboBox with available instances to select from for adding database:
-					string ncQuery = "INSERT INTO `ComboBox` ( `ComboBox`.`Property`, `ComboBox`.`Order`, `ComboBox`.`Value`, `ComboBox`.`Text` ) VALUES ( ?, ?, ?, ? ) TEMPORARY";
+					string insertQuery = "INSERT INTO `ComboBox` ( `ComboBox`.`Property`, `ComboBox`.`Order`, `ComboBox`.`Value`, `ComboBox`.`Text` ) VALUES ( ?, ?, ?, ? ) TEMPORARY";
 
-					using (View cview = db.OpenView(ncQuery))
+					using (View cview = db.OpenView(insertQuery))
 					{
 						sqlInstances = dbOps.findSQLInstances(true, false, true);
 						ArrayList dbExcludes = findExclusions (session.Property["CurrentDB"]);
@@ -1464,13 +1464,13 @@ namespace DBAction
 					string foundInstanceName = null;
 					if (instNameRegKey != null)
 					{
-						string[] instanceNameValueKey = instNameRegKey.GetValueNames();
-						foreach (string key in instanceNameValueKey)
+						string[] valueNames = instNameRegKey.GetValueNames();
+						foreach (string key in valueNames)
 						{
-							string tmpInstancename = instNameRegKey.GetValue(key).ToString();
+							string instanceId = instNameRegKey.GetValue(key).ToString();
 							if (instanceName.ToUpper() == key.ToUpper())
 							{
-								foundInstanceName = tmpInstancename;
+								foundInstanceName = instanceId;
 								found = true;
 								break;
 							}
@@ -1496,8 +1496,8 @@ namespace DBAction
 						{
 							if (mssqlserverRegKey != null)
 							{
-								string[] mssqlserverSubKey = mssqlserverRegKey.GetSubKeyNames();
-								foreach (string key in mssqlserverSubKey)
+								string[] subKeyNames = mssqlserverRegKey.GetSubKeyNames();
+								foreach (string key in subKeyNames)
 								{
 									if (instanceName.ToUpper() == key.ToUpper())
 									{
