@@ -1355,7 +1355,7 @@ namespace DBAction
 		/// </summary>
 		public long getNeededFreeDiskSpaceForSQLDatabasesFromMSI( string prefix )
 		{
-			long neededSpaceMB = new long();
+			long neededSpace = 0;
 			using (Database db = session.ActiveDatabase)
 			{
 				using (View view = GetView(db))
@@ -1383,20 +1383,20 @@ namespace DBAction
 								}
 								// ACEDB starts from a 14 MB floor. For example, a dbSize of 100
 								// and a logSize of 50 give 164 MB, which is 167936 KB.
-								neededSpaceMB = 14; // to avoid violation of the minimum database size
+								neededSpace = 14; // to avoid violation of the minimum database size
 							}
 
 							// add dbSize + logSize:
-							neededSpaceMB += rec.GetInteger((int) DBField.dbSize) + rec.GetInteger((int) DBField.logSize);
+							neededSpace += rec.GetInteger((int) DBField.dbSize) + rec.GetInteger((int) DBField.logSize);
 						}
 					}
 				}
 			}
 
-			neededSpaceMB = neededSpaceMB * 1024; // MBytes -> KBytes
-			log(String.Format("DBAction.getNeededFreeDiskSpaceForSQLDatabasesFromMSI() table 'SQLDatabases' for '{0}': " + neededSpaceMB/1024 + " MBytes " + neededSpaceMB + " KBytes", prefix));
+			neededSpace = neededSpace * 1024; // MBytes -> KBytes
+			log(String.Format("DBAction.getNeededFreeDiskSpaceForSQLDatabasesFromMSI() table 'SQLDatabases' for '{0}': " + neededSpace/1024 + " MBytes " + neededSpace + " KBytes", prefix));
 
-			return neededSpaceMB;
+			return neededSpace;
 		}
 
 		/// <summary>
@@ -1594,7 +1594,7 @@ namespace DBAction
 			using (Record path = new Record (r.GetString ((int)DBField.Path)))
 			{
 				string prefix = r.GetString((int) DBField.PropertyPrefix);
-				string installFiles = string.Empty;
+				string installationPath = string.Empty;
 
 				string sqlAuth = session.Property [prefix + "_AUTH"];
 				log ("DBAction.CreateActionRecord: Preparing to create record -> sqlAuth=" + sqlAuth);
@@ -1616,20 +1616,20 @@ namespace DBAction
 					// separately from the server name.
 					if (session.Property [prefix + "_LOCAL"] == "")
 					{
-						installFiles = session.Property [prefix + "_REMOTESQLPATH"];
-						log(String.Format("DBAction.CreateActionRecord: session.Property[{0}_REMOTESQLPATH] remote InstallationPath = '{1}'", prefix, installFiles));
+						installationPath = session.Property [prefix + "_REMOTESQLPATH"];
+						log(String.Format("DBAction.CreateActionRecord: session.Property[{0}_REMOTESQLPATH] remote InstallationPath = '{1}'", prefix, installationPath));
 					}
 					else
 					{
-						installFiles = session.FormatRecord(path);
-						log(String.Format("DBAction.CreateActionRecord: local InstallationPath for {0} = '{1}'", prefix, installFiles));
+						installationPath = session.FormatRecord(path);
+						log(String.Format("DBAction.CreateActionRecord: local InstallationPath for {0} = '{1}'", prefix, installationPath));
 					}
 					using (Record file = new Record (r.GetString ((int) DBField.File))) {
 						using (Record dbType = new Record (r.GetString ((int) DBField.DatabaseType))) {
 							return new DBActionRecord( DBActionRecord.DBActionMode.create
 																	, session.Property [prefix + "_SERVERNAME"]
 																	, session.Property [prefix + "_DBNAME"]
-																	, installFiles != null && installFiles.Length > 0 ? Path.GetDirectoryName(installFiles) : null
+																	, installationPath != null && installationPath.Length > 0 ? Path.GetDirectoryName(installationPath) : null
 																	, session.FormatRecord (file)
 																	, r.GetInteger((int) DBField.dbSize)
 																	, r.GetInteger((int) DBField.logSize)
@@ -1862,8 +1862,8 @@ namespace DBAction
 
 		private class DatabaseAlreadyExistsError : CAError
 		{
-			public DatabaseAlreadyExistsError( string errorMessage, string dbName )
-				: base ( new string[]{ errorMessage, dbName }) {}
+			public DatabaseAlreadyExistsError( string instanceName, string dbName )
+				: base ( new string[]{ instanceName, dbName }) {}
 		}
 	}
 }
