@@ -351,12 +351,12 @@ namespace DBAction
 					bool installPathLengthOK = dbOps.sqlServerInstallPathLenghtOK(instPath);
 					if (installPathLengthOK)
 					{
-						log(String.Format("DBAction.CheckDatabases: Length is ok -> less than 95 characters"));
+						log("DBAction.CheckDatabases: Length is ok -> less than 95 characters");
 						session.Property["SQL_INSTALL_PATH_LENGTH_OK"] = "1";
 					}
 					else
 					{
-						log(String.Format("DBAction.CheckDatabases: Length is NOT ok -> equal or higher than 95 characters"));
+						log("DBAction.CheckDatabases: Length is NOT ok -> equal or higher than 95 characters");
 						session.Property["SQL_INSTALL_PATH_LENGTH_OK"] = "";
 					}
 				}
@@ -591,7 +591,7 @@ namespace DBAction
 							// Check if databases to install are already present
 							if (session.EvaluateCondition (mPrefix + "_EXISTS") == Condition.False) {
 								try {
-									log (String.Format ("DBAction.CheckAndSetNewInstanceName: before checkDatabase 2nd time"));
+									log ("DBAction.CheckAndSetNewInstanceName: before checkDatabase 2nd time");
 									bool dbPresent = dbOps.checkDatabase (session.Property [prefix + "_SERVERNAME"], session.Property [mPrefix + "_DBNAME"]);
 									if (dbPresent) {
 										if (session.EvaluateCondition (rec.GetString ((int)DBField.AddCondition)) == Condition.True && session.EvaluateCondition (mPrefix + "_DBNAME") == Condition.True) {
@@ -1018,10 +1018,10 @@ namespace DBAction
 						session.Property ["FILTERDB_LOCAL"] = "1";
 						session.Property ["AUDITDB_LOCAL"] = "1";
 						session.Property ["SHELLDB_LOCAL"] = "1";
-						log(String.Format("DBAction.ValidateDB: session.Property[DB9000_LOCAL] was set to '1'"));
-						log(String.Format("DBAction.ValidateDB: session.Property[FILTERDB_LOCAL] was set to '1'"));
-						log(String.Format("DBAction.ValidateDB: session.Property[AUDITDB_LOCAL] was set to '1'"));
-						log(String.Format("DBAction.ValidateDB: session.Property[SHELLDB_LOCAL] was set to '1'"));
+						log("DBAction.ValidateDB: session.Property[DB9000_LOCAL] was set to '1'");
+						log("DBAction.ValidateDB: session.Property[FILTERDB_LOCAL] was set to '1'");
+						log("DBAction.ValidateDB: session.Property[AUDITDB_LOCAL] was set to '1'");
+						log("DBAction.ValidateDB: session.Property[SHELLDB_LOCAL] was set to '1'");
 					}
 					string instanceName = SearchAndSetInstanceNameForRegistry(searchInstancenameForRegistry);
 					if (instanceName != null)
@@ -1043,9 +1043,9 @@ namespace DBAction
 						session.Property ["DB9000_LOCAL"] = "";
 						session.Property ["FILTERDB_LOCAL"] = "";
 						session.Property ["AUDITDB_LOCAL"] = "";
-						log(String.Format("DBAction.ValidateDB: session.Property[DB9000_LOCAL] was set to ''"));
-						log(String.Format("DBAction.ValidateDB: session.Property[FILTERDB_LOCAL] was set to ''"));
-						log(String.Format("DBAction.ValidateDB: session.Property[AUDITDB_LOCAL] was set to ''"));
+						log("DBAction.ValidateDB: session.Property[DB9000_LOCAL] was set to ''");
+						log("DBAction.ValidateDB: session.Property[FILTERDB_LOCAL] was set to ''");
+						log("DBAction.ValidateDB: session.Property[AUDITDB_LOCAL] was set to ''");
 					}
 				}
 
@@ -1206,7 +1206,7 @@ namespace DBAction
 								// Check if databases to install are already present
 								if (session.EvaluateCondition (mPrefix + "_EXISTS") == Condition.False) {
 									try {
-										log (String.Format ("DBAction.ValidateDB: before checkDatabase 2nd time"));
+										log ("DBAction.ValidateDB: before checkDatabase 2nd time");
 										bool dbPresent;
 										if (sqlAuth == "NT") {
 											dbPresent = dbOps.checkDatabase (sqlInstance, session.Property [mPrefix + "_DBNAME"]);
@@ -1311,7 +1311,7 @@ namespace DBAction
 								ArrayList dbExcludes = findExclusions (session.Property ["NextDB"]);
 								foreach (string exInst in dbExcludes) {
 									availableInstances.Remove (exInst);
-									log ("DBAction.ValidateDB: excluded Instance: " + exInst.ToString ());
+									log ("DBAction.ValidateDB: excluded Instance: " + exInst);
 								}
 							}
 						}
