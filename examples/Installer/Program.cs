@@ -105,8 +105,7 @@ namespace Installer
                 return result.ToString();
             }
             object[] arguments = parts.Length > 1 ? parts[1].Split(',') : new object[0];
-            object value = typeof(DBAction.DBAction).GetMethod(name).Invoke(new DBAction.DBAction(session.Handle, true), arguments);
-            return value.ToString();
+            return typeof(DBAction.DBAction).GetMethod(name).Invoke(new DBAction.DBAction(session.Handle, true), arguments).ToString();
         }
     }
 }
