@@ -833,12 +833,12 @@ namespace DBAction
 
 				// These six properties must hold integers. A missing or non-numeric value throws,
 				// and the outer catch turns that into InstallFailure.
-				int oldMajorVersion = int.Parse(session.Property["LowestSqlMajorVersion"]);
-				int oldMinorVersion = int.Parse(session.Property["LowestSqlMinorVersion"]);
-				int oldBuildNumber = int.Parse(session.Property["LowestSqlBuildNumber"]);
-				int currentMajorVersion = int.Parse(session.Property["HighestSqlMajorVersion"]);
-				int currentMinorVersion = int.Parse(session.Property["HighestSqlMinorVersion"]);
-				int currentBuildNumber = int.Parse(session.Property["HighestSqlBuildNumber"]);
+				int lowestMajorVersion = int.Parse(session.Property["LowestSqlMajorVersion"]);
+				int lowestMinorVersion = int.Parse(session.Property["LowestSqlMinorVersion"]);
+				int lowestBuildNumber = int.Parse(session.Property["LowestSqlBuildNumber"]);
+				int highestMajorVersion = int.Parse(session.Property["HighestSqlMajorVersion"]);
+				int highestMinorVersion = int.Parse(session.Property["HighestSqlMinorVersion"]);
+				int highestBuildNumber = int.Parse(session.Property["HighestSqlBuildNumber"]);
 				int serverMajorVersion = -1;
 				int serverMinorVersion = -1;
 				int serverBuildNumber = -1;
@@ -868,34 +868,34 @@ namespace DBAction
 					log(String.Format("DBAction.ValidateDB: Got SQL server version: '{0}.{1}.{2}'", serverMajorVersion, serverMinorVersion, serverBuildNumber));
 
 					//check the version (lowest supported version <= serverVersion <= highestsupported version)
-					if( (serverMajorVersion > oldMajorVersion)
-						|| (serverMajorVersion == oldMajorVersion && serverMinorVersion > oldMinorVersion)
-						|| (serverMajorVersion == oldMajorVersion && serverMinorVersion == oldMinorVersion && serverBuildNumber >= oldBuildNumber) )
+					if( (serverMajorVersion > lowestMajorVersion)
+						|| (serverMajorVersion == lowestMajorVersion && serverMinorVersion > lowestMinorVersion)
+						|| (serverMajorVersion == lowestMajorVersion && serverMinorVersion == lowestMinorVersion && serverBuildNumber >= lowestBuildNumber) )
 					{
-						log ("  DBAction.ValidateDB: Version lower bound OK: " + dbVersion + " >= " + oldMajorVersion.ToString() + "." + oldMinorVersion.ToString() + "." + oldBuildNumber.ToString());
-						if( (serverMajorVersion < currentMajorVersion)
-							|| (serverMajorVersion == currentMajorVersion && serverMinorVersion < currentMinorVersion)
-							|| (serverMajorVersion == currentMajorVersion && serverMinorVersion == currentMinorVersion && serverBuildNumber <= currentBuildNumber) )
+						log ("  DBAction.ValidateDB: Version lower bound OK: " + dbVersion + " >= " + lowestMajorVersion.ToString() + "." + lowestMinorVersion.ToString() + "." + lowestBuildNumber.ToString());
+						if( (serverMajorVersion < highestMajorVersion)
+							|| (serverMajorVersion == highestMajorVersion && serverMinorVersion < highestMinorVersion)
+							|| (serverMajorVersion == highestMajorVersion && serverMinorVersion == highestMinorVersion && serverBuildNumber <= highestBuildNumber) )
 						{
-							log ("  DBAction.ValidateDB: Version upper bound OK: " + dbVersion + " <= " + currentMajorVersion.ToString() + "." + currentMinorVersion.ToString() + "." + currentBuildNumber.ToString());
+							log ("  DBAction.ValidateDB: Version upper bound OK: " + dbVersion + " <= " + highestMajorVersion.ToString() + "." + highestMinorVersion.ToString() + "." + highestBuildNumber.ToString());
 							session.Property [prefix + "_VERSIONOK"] = "1";
 						}
 						else
 						{
-							log ("  DBAction.ValidateDB: Version upper bound NOT OK: " + dbVersion + " > " + currentMajorVersion.ToString() + "." + currentMinorVersion.ToString() + "." + currentBuildNumber.ToString());
+							log ("  DBAction.ValidateDB: Version upper bound NOT OK: " + dbVersion + " > " + highestMajorVersion.ToString() + "." + highestMinorVersion.ToString() + "." + highestBuildNumber.ToString());
 							session.Property [prefix + "_VERSIONOK"] = "";
-							session.Property [prefix + "_ERROR"] += new SQLVersionTooHighError( dbVersion , currentMajorVersion.ToString() + "." + currentMinorVersion.ToString() + "." + currentBuildNumber.ToString() ).Message + "\r\n";
+							session.Property [prefix + "_ERROR"] += new SQLVersionTooHighError( dbVersion , highestMajorVersion.ToString() + "." + highestMinorVersion.ToString() + "." + highestBuildNumber.ToString() ).Message + "\r\n";
 						}
 					}
 					else
 					{
-						log ("  DBAction.ValidateDB: Version lower bound NOT OK: " + dbVersion + " < " + oldMajorVersion.ToString() + "." + oldMinorVersion.ToString() + "." + oldBuildNumber.ToString());
+						log ("  DBAction.ValidateDB: Version lower bound NOT OK: " + dbVersion + " < " + lowestMajorVersion.ToString() + "." + lowestMinorVersion.ToString() + "." + lowestBuildNumber.ToString());
 						session.Property [prefix + "_VERSIONOK"] = "";
 						// A version that is too low is not reported as an error when this database
 						// is an MSDE upgrade.
 						if(session.EvaluateCondition(prefix + "_MSDE_UPGRADE <> \"1\"") == Condition.True)
 						{
-							session.Property [prefix + "_ERROR"] += new SQLVersionTooLowError( dbVersion , oldMajorVersion.ToString() + "." + oldMinorVersion.ToString() + "." + oldBuildNumber.ToString() ).Message + "\r\n";
+							session.Property [prefix + "_ERROR"] += new SQLVersionTooLowError( dbVersion , lowestMajorVersion.ToString() + "." + lowestMinorVersion.ToString() + "." + lowestBuildNumber.ToString() ).Message + "\r\n";
 						}
 					}
 
