@@ -217,14 +217,14 @@ namespace DatabaseInstallDll
 			}
 
 			string action_dll_name = InstallationPath + @"\Platform\" + scriptId;
-			Assembly AssemblyTest = Assembly.LoadFrom(action_dll_name);
-			MethodInfo AssemblyMethod = AssemblyTest.GetType(string.Format("{0}.{1}", UPD_SCRIPT_NAMESPACE,UPD_SCRIPT_CLASS)).GetMethod("DoAction");
+			Assembly actionAssembly = Assembly.LoadFrom(action_dll_name);
+			MethodInfo doAction = actionAssembly.GetType(string.Format("{0}.{1}", UPD_SCRIPT_NAMESPACE,UPD_SCRIPT_CLASS)).GetMethod("DoAction");
 			string Message = string.Empty;
-			object[] AssemblyParamter = new object[] {SqlServerName, DatabaseName, DatabaseType, schemaVersion, Message};                
-			bool Succ =Convert.ToBoolean(AssemblyMethod.Invoke(null, AssemblyParamter));
+			object[] arguments = new object[] {SqlServerName, DatabaseName, DatabaseType, schemaVersion, Message};                
+			bool Succ =Convert.ToBoolean(doAction.Invoke(null, arguments));
 			// Invoke writes ref/out results back into the argument array, so element 4 carries the
 			// text DoAction returns.
-			script = AssemblyParamter[4].ToString();
+			script = arguments[4].ToString();
 			return Succ;
 		}
 
