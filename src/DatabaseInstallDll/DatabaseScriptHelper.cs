@@ -297,7 +297,7 @@ namespace DatabaseInstallDll
             string pwdQuery = ZentavioBase.Core.BISDBUserHelper.GetDBUserInfoFromFile(ZentavioBase.Core.ZENTAVIOEventLogDeclares.ZENTAVIOEventLogSQLUser_Query,
                 new string[] { Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_PWHASH(), Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_VIKEY() })[1];
             
-            string pwdSmclinetWriter = ZentavioBase.Core.BISDBUserHelper.GetDBUserInfoFromFile("SmartClient",
+            string pwdSmartClient = ZentavioBase.Core.BISDBUserHelper.GetDBUserInfoFromFile("SmartClient",
                 new string[] { Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_PWHASH(), Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_VIKEY() })[1];
             string pwd9000Reader = ZentavioBase.Core.BISDBUserHelper.GetDBUserInfoFromFile("Db9000Query",
                 new string[] { Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_PWHASH(), Zentavio.SecureInfo.Declares.ZENTAVIO_CRYPTO_DBUSER_VIKEY() })[1];
@@ -306,7 +306,7 @@ namespace DatabaseInstallDll
 
 			// The order is bound to placeholders {0} to {5} of addLogins.sql: database, query,
 			// writer, SmartClient, Db9000Query, Db9000Writer.
-			string[] parameters = new[] {DatabaseName, pwdQuery, pwdWriter, pwdSmclinetWriter, pwd9000Reader, pwd9000Writer};
+			string[] parameters = new[] {DatabaseName, pwdQuery, pwdWriter, pwdSmartClient, pwd9000Reader, pwd9000Writer};
 			return createScript(schemaVersion, ID_SCR_ADDLOGINS, parameters, out script, out errorId);
 		}
 
