@@ -114,16 +114,16 @@ namespace DatabaseInstallDll
 
 			// The resource id is split on dots. For example, "Logbook.Alarms.rdl" gives the folder
 			// "Logbook", the title "Alarms.rdl" and the report name "Alarms".
-			string[] resIDabbrevs = resId.Split(new char[] { '.' });
+			string[] resIdParts = resId.Split(new char[] { '.' });
 
-			if ( resIDabbrevs.Length > 1 )
+			if ( resIdParts.Length > 1 )
 			{
-				folder += string.Join("/", resIDabbrevs, 0, resIDabbrevs.Length - 2);
-				reporttitle = string.Join(".", resIDabbrevs, resIDabbrevs.Length - 2, 2);
+				folder += string.Join("/", resIdParts, 0, resIdParts.Length - 2);
+				reporttitle = string.Join(".", resIdParts, resIdParts.Length - 2, 2);
 			}
-			if (resIDabbrevs.Length > 0)
+			if (resIdParts.Length > 0)
 			{
-				localizedReportName = string.Join(".", resIDabbrevs, resIDabbrevs.Length - 2, 1);
+				localizedReportName = string.Join(".", resIdParts, resIdParts.Length - 2, 1);
 			}
 
 			string report_text;
