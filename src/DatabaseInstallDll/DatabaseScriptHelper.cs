@@ -137,7 +137,7 @@ namespace DatabaseInstallDll
 			// The path is computed with the unlocalized name. It is only compared with the default
 			// report path, and the created report is looked up again below under its localized
 			// name.
-			string folderpath = _ReportingMgr.GetItemPath(folder, localizedReportName);
+			string unlocalizedReportPath = _ReportingMgr.GetItemPath(folder, localizedReportName);
             //translate the report name
             //both: srd-file name on disk and server-url can contain language items 
             //to be replaced by localized versions because asp.net has troubles
@@ -158,7 +158,7 @@ namespace DatabaseInstallDll
 				folder, localizedReportName, report_text);
 
 			//set the created report as master
-			if (String.Compare(folderpath, _ReportingMgr.GetDefaultReportPath(), true) == 0)
+			if (String.Compare(unlocalizedReportPath, _ReportingMgr.GetDefaultReportPath(), true) == 0)
 			{
 				// The case-insensitive match above decides whether this report becomes the
 				// default.
