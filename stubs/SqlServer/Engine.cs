@@ -93,7 +93,7 @@ namespace SqlServerStandIn
                 {
                     object value = a.Groups["s"].Success ? a.Groups["s"].Value.Replace("''", "'")
                         : a.Groups["v"].Success ? parameters[a.Groups["v"].Value].Value
-                        : string.Equals(a.Groups["w"].Value, "NULL", StringComparison.OrdinalIgnoreCase) ? null : (object)a.Groups["w"].Value;
+                        : string.Equals(a.Groups["w"].Value, "NULL", StringComparison.OrdinalIgnoreCase) ? null : a.Groups["w"].Value;
                     args.Add(new KeyValuePair<string, object>(a.Groups["k"].Success ? a.Groups["k"].Value : null, value));
                 }
                 return Procedure(instance, m.Groups["p"].Value, args);
