@@ -178,9 +178,9 @@ namespace SqlServerStandIn
             }
             using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Microsoft\Microsoft SQL Server\Instance Names\SQL"))
                 key.SetValue(Name, Name);
-            string current = IsDefault ? @"SOFTWARE\Microsoft\MSSQLServer\MSSQLServer\CurrentVersion"
+            string currentVersionKey = IsDefault ? @"SOFTWARE\Microsoft\MSSQLServer\MSSQLServer\CurrentVersion"
                 : @"SOFTWARE\Microsoft\Microsoft SQL Server\" + Name + @"\MSSQLServer\CurrentVersion";
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(current))
+            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(currentVersionKey))
             {
                 key.SetValue("CurrentVersion", Version);
                 key.SetValue("Language", Language, RegistryValueKind.DWord);
