@@ -13,11 +13,11 @@ using Zentavio.SQL;
 // The dialogs share one Windows Forms message loop and the store's environment variable.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-namespace SqlServer.Tests
+namespace Zentavio.SQL.Tests
 {
     public class FolderBrowserTests : IDisposable
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "sqlserver-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "zentavio-sql-tests-" + Guid.NewGuid().ToString("N"));
 
         public FolderBrowserTests()
         {
